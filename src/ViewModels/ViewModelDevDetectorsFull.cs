@@ -1,0 +1,14 @@
+namespace LoopCalc.ViewModels
+{
+    /// <summary>
+    /// Has no state of its own.
+    /// </summary>
+    public class ViewModelDevDetectorsFull
+    {
+        public ViewModelDevDetectorsFull()
+        {
+
+        }
+
+    }
+}

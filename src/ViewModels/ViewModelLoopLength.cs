@@ -1,0 +1,11 @@
+namespace LoopCalc.ViewModels
+{
+    public class ViewModelLoopLength
+    {
+        public ViewModelLoopLength()
+        {
+
+        }
+
+    }
+}
