@@ -890,6 +890,19 @@ namespace LoopCalc
                 OnPropertyChanged("Dorrezo");
             }
         }
+        public bool Bosec
+        {
+            get
+            {
+                return bosec;
+            }
+
+            set
+            {
+                bosec = value;
+                OnPropertyChanged("Bosec");
+            }
+        }
 
 
         /// <summary>

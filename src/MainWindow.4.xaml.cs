@@ -12,8 +12,6 @@ using System.Windows.Media.Imaging;
 using LoopCalc.Constants;
 using LoopCalc.Models;
 using LoopCalc.ViewModels;
-using LoopCalc.UI;
-using LoopCalc.UI.System;
 
 namespace LoopCalc
 {

@@ -15,8 +15,6 @@ using System.Drawing.Imaging;
 
 using LoopCalc.ViewModels;
 using LoopCalc.Models;
-using LoopCalc.Controls;
-using LoopCalc.Dialogs;
 
 using Newtonsoft.Json;
 

@@ -65,13 +65,13 @@ namespace LoopCalc
                             ModelHardware.BOSEC_variant = (bool)ChbBOSEC.IsChecked;
                             bosec = ModelHardware.BOSEC_variant;
                             Bosec = bosec;
-                            Init(true);
+                            Init(true, 0);
                             tagBOSEC = ModelHardware.BOSEC_variant ? " (" + ChbBOSEC.Content.ToString() + ")" : "";
                             LblPanel.Content = tagPanel + tagBOSEC;
                         }
                         else
                         {
-                            Init();
+                            Init(false, 0);
                         }
                     }
                     else if (panel.IndexOf(lbl_IRIS4) > -1)

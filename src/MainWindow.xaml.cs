@@ -14,7 +14,6 @@ using System.Windows.Input;
 using LoopCalc.Models;
 using LoopCalc.ViewModels;
 using LoopCalc.Views;
-using MigraDocCore.DocumentObjectModel;
 using MigraDocCore.Rendering;
 using NPOI.XSSF.UserModel;
 using Newtonsoft.Json;
@@ -184,6 +183,8 @@ namespace LoopCalc
         private bool bravotroVersion = false;
         private bool espVersion = false;
         private bool dorrezo = false;
+        private bool bosec = false;
+        private string tagBOSEC = "";
 
         string[] buttonTitles;
 

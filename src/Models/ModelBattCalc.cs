@@ -118,7 +118,7 @@ namespace LoopCalc.Models
 		/// has 16 rows, which leaves exactly one spare row for the single line-sensor split below.
 		/// Rows 0–5 are the range that gets the line-sensor sort.
 		/// </summary>
-		private void initDetectors(ref double[,] detectors, ref int FirstLineSensors, ref int LastLineSensors, ref int DetectorsNmbr) {
+		private static void initDetectors(ref double[,] detectors, ref int FirstLineSensors, ref int LastLineSensors, ref int DetectorsNmbr) {
 			int i;
 
 			// After this loop i is 9, and the lines below append from row 9 onward.
@@ -157,13 +157,12 @@ namespace LoopCalc.Models
 			DetectorsNmbr = i;
 		}
 		/// <summary>
-		/// Sums standby and fire current per loop for the non-SIMPO panels, in mA, and then
-		/// converts to A. The return value is always the Result_OK captured on entry.
+		/// Sums standby and fire current, in mA, of the loops firstLoop to lastLoop for the non-SIMPO
+		/// panels. It writes no debug entry and does not clamp, so LoopsLoad and
+		/// ModelLoopCalc.Calculate share it.
 		/// </summary>
-		private int LoopsLoad(ref double[] LoopsNormalCurrent, ref double[] LoopsFireCurrent, 
-			ref int ActivatedModulesNormal, ref int ActivatedModulesFire,
-			int PanelLoops, int ExtenderLoops) {
-			int result=Result_OK;
+		internal static void LoopLoad(int firstLoop, int lastLoop, ref double[] LoopsNormalCurrent, ref double[] LoopsFireCurrent,
+			ref int ActivatedModulesFire, int PanelLoops, int ExtenderLoops) {
 			double[,] detectors = new double[16, 3];
 			double[,] modules = new double[26, 3];
 			double[,] sounders = new double[44,3];
@@ -172,7 +171,6 @@ namespace LoopCalc.Models
 			double detTemp;
 			int ModulesCounter = 0, tempModulesCurr;
 			int k, i;
-			double MaxLoopCurrent;
 
 			#region Array init
 			j = 0;
@@ -209,31 +207,7 @@ namespace LoopCalc.Models
 			modules[j++, 1] = Double.Parse(MainWindow.AllDevices.ArrayAccessories[0, 3]);
 			#endregion
 
-			double currentTemp=550.0;
-			if (MainWindow.AllDevices.PanelType == 0) {
-				currentTemp = 650.0;
-			}
-			// For example, 650 / 1.235 / 1000 ≈ 0.5263 A for PanelType 0, and 550 gives ≈ 0.4453 A
-			// for the others.
-			MaxLoopCurrent = currentTemp / 1.235 / 1000.0;
-
-			MainWindow.AllDevices.BattDebugValues[pDebug].Name="MaxLoopCurrent";
-			MainWindow.AllDevices.BattDebugValues[pDebug].Value=MaxLoopCurrent;
-			pDebug++;
-
-			ActivatedModulesNormal = 0;
-			ActivatedModulesFire = 0;
-						
-			int loopsnmbr=8;
-			if (MainWindow.AllDevices.PanelType == 0) {
-				loopsnmbr = 8;
-			} else if (MainWindow.AllDevices.PanelType == 1) {
-				loopsnmbr = 4;
-			} else if (MainWindow.AllDevices.PanelType == ModelHardware.PANEL_SIMPO) {
-				loopsnmbr = 2;
-			}
-
-			for (i = 0; i < loopsnmbr; i++) {
+			for (i = firstLoop; i <= lastLoop; i++) {
 				LoopsNormalCurrent[i] = 0.0;
 				LoopsFireCurrent[i] = 0.0;
 
@@ -399,7 +373,46 @@ namespace LoopCalc.Models
 						}
 					}
 				}
+			}
+		}
+		/// <summary>
+		/// Sums standby and fire current per loop for the non-SIMPO panels, in mA, and then
+		/// converts to A. The return value is always the Result_OK captured on entry.
+		/// </summary>
+		private int LoopsLoad(ref double[] LoopsNormalCurrent, ref double[] LoopsFireCurrent, 
+			ref int ActivatedModulesNormal, ref int ActivatedModulesFire,
+			int PanelLoops, int ExtenderLoops) {
+			int result=Result_OK;
+			int i;
+			double MaxLoopCurrent;
 
+			double currentTemp=550.0;
+			if (MainWindow.AllDevices.PanelType == 0) {
+				currentTemp = 650.0;
+			}
+			// For example, 650 / 1.235 / 1000 ≈ 0.5263 A for PanelType 0, and 550 gives ≈ 0.4453 A
+			// for the others.
+			MaxLoopCurrent = currentTemp / 1.235 / 1000.0;
+
+			MainWindow.AllDevices.BattDebugValues[pDebug].Name="MaxLoopCurrent";
+			MainWindow.AllDevices.BattDebugValues[pDebug].Value=MaxLoopCurrent;
+			pDebug++;
+
+			ActivatedModulesNormal = 0;
+			ActivatedModulesFire = 0;
+						
+			int loopsnmbr=8;
+			if (MainWindow.AllDevices.PanelType == 0) {
+				loopsnmbr = 8;
+			} else if (MainWindow.AllDevices.PanelType == 1) {
+				loopsnmbr = 4;
+			} else if (MainWindow.AllDevices.PanelType == ModelHardware.PANEL_SIMPO) {
+				loopsnmbr = 2;
+			}
+
+			LoopLoad(0, loopsnmbr - 1, ref LoopsNormalCurrent, ref LoopsFireCurrent, ref ActivatedModulesFire, PanelLoops, ExtenderLoops);
+
+			for (i = 0; i < loopsnmbr; i++) {
 				// The device tables hold mA, and from here on the loop currents are in A.
 				LoopsNormalCurrent[i] = LoopsNormalCurrent[i] / 1000.0;
 				LoopsFireCurrent[i] = LoopsFireCurrent[i] / 1000.0;
@@ -562,15 +575,11 @@ namespace LoopCalc.Models
 		}
 
 		/// <summary>
-		/// This is the SIMPO variant. Standby current is summed only for loops below PanelLoops.
-		/// The fire-current sums for modules, accessories and sounders at the end of the loop body
-		/// run for every loop up to loopsnmbr, whether installed or not. Unlike LoopsLoad, it
-		/// applies no CounterDevPerWEA reduction.
+		/// The SIMPO variant of LoopLoad, shared by LoopsLoad_SIMPO and ModelLoopCalc.Calculate.
+		/// Standby current is summed only for loops below PanelLoops.
 		/// </summary>
-		private int LoopsLoad_SIMPO(ref double[] LoopsNormalCurrent, ref double[] LoopsFireCurrent,
-			ref int ActivatedModulesNormal, ref int ActivatedModulesFire,
-			int PanelLoops, int ExtenderLoops) {
-			int result=Result_OK;
+		internal static void LoopLoad_SIMPO(int firstLoop, int lastLoop, ref double[] LoopsNormalCurrent, ref double[] LoopsFireCurrent,
+			ref int ActivatedModulesFire, int PanelLoops) {
 			double[,] detectors = new double[16, 3];
 			double[,] modules = new double[26, 3];
 			double[,] sounders = new double[44,3];
@@ -579,7 +588,6 @@ namespace LoopCalc.Models
 			double detTemp;
 			int ModulesCounter = 0, tempModulesCurr;
 			int k, i;
-			double MaxLoopCurrent;
 
 			#region Array init
 			j = 0;
@@ -608,29 +616,7 @@ namespace LoopCalc.Models
 			modules[j++, 1] = Double.Parse(MainWindow.AllDevices.ArrayAccessories[0, 3]);
 			#endregion
 
-			double currentTemp=550.0;
-			if (MainWindow.AllDevices.PanelType == 0) {
-				currentTemp = 650.0;
-			}
-			MaxLoopCurrent = currentTemp / 1.235 / 1000.0;
-
-			MainWindow.AllDevices.BattDebugValues[pDebug].Name="MaxLoopCurrent";
-			MainWindow.AllDevices.BattDebugValues[pDebug].Value=MaxLoopCurrent;
-			pDebug++;
-
-			ActivatedModulesNormal = 0;
-			ActivatedModulesFire = 0;
-						
-			int loopsnmbr=8;
-			if (MainWindow.AllDevices.PanelType == 0) {
-				loopsnmbr = 8;
-			} else if (MainWindow.AllDevices.PanelType == 1) {
-				loopsnmbr = 4;
-			} else if (MainWindow.AllDevices.PanelType == ModelHardware.PANEL_SIMPO) {
-				loopsnmbr = 2;
-			}
-
-			for (i = 0; i < loopsnmbr; i++) {
+			for (i = firstLoop; i <= lastLoop; i++) {
 				LoopsNormalCurrent[i] = 0.0;
 				LoopsFireCurrent[i] = 0.0;
 
@@ -791,7 +777,46 @@ namespace LoopCalc.Models
 				// Accessory 1 uses its fire column, 2, here. LoopsLoad uses column 3 in both
 				// modes.
 				LoopsFireCurrent[i] += ModulesCounter * Double.Parse(MainWindow.AllDevices.ArrayAccessories[1, 2]);
+			}
+		}
+		/// <summary>
+		/// This is the SIMPO variant. Standby current is summed only for loops below PanelLoops.
+		/// The fire-current sums for modules, accessories and sounders at the end of the loop body
+		/// run for every loop up to loopsnmbr, whether installed or not. Unlike LoopsLoad, it
+		/// applies no CounterDevPerWEA reduction.
+		/// </summary>
+		private int LoopsLoad_SIMPO(ref double[] LoopsNormalCurrent, ref double[] LoopsFireCurrent,
+			ref int ActivatedModulesNormal, ref int ActivatedModulesFire,
+			int PanelLoops, int ExtenderLoops) {
+			int result=Result_OK;
+			int i;
+			double MaxLoopCurrent;
 
+			double currentTemp=550.0;
+			if (MainWindow.AllDevices.PanelType == 0) {
+				currentTemp = 650.0;
+			}
+			MaxLoopCurrent = currentTemp / 1.235 / 1000.0;
+
+			MainWindow.AllDevices.BattDebugValues[pDebug].Name="MaxLoopCurrent";
+			MainWindow.AllDevices.BattDebugValues[pDebug].Value=MaxLoopCurrent;
+			pDebug++;
+
+			ActivatedModulesNormal = 0;
+			ActivatedModulesFire = 0;
+						
+			int loopsnmbr=8;
+			if (MainWindow.AllDevices.PanelType == 0) {
+				loopsnmbr = 8;
+			} else if (MainWindow.AllDevices.PanelType == 1) {
+				loopsnmbr = 4;
+			} else if (MainWindow.AllDevices.PanelType == ModelHardware.PANEL_SIMPO) {
+				loopsnmbr = 2;
+			}
+
+			LoopLoad_SIMPO(0, loopsnmbr - 1, ref LoopsNormalCurrent, ref LoopsFireCurrent, ref ActivatedModulesFire, PanelLoops);
+
+			for (i = 0; i < loopsnmbr; i++) {
 				LoopsNormalCurrent[i] = LoopsNormalCurrent[i] / 1000.0;
 				LoopsFireCurrent[i] = LoopsFireCurrent[i] / 1000.0;
 

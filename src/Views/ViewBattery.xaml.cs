@@ -138,16 +138,14 @@ namespace LoopCalc.Views
             {
                 if (arrIndx == (int)MaxWeaPerDevEnum.wea)
                 {
-                    // The limit fields are written back on focus as well, so the model and the
-                    // displayed string agree before editing starts.
-                    MainWindow.AllDevices.MaxWEA = Convert.ToInt32((sender as TextBox).Text);
-                    MainWindow.ObjViewModelBattery._displayMaxWEA = MainWindow.AllDevices.MaxWEA.ToString();
+                    // On focus the limit fields only pass their text to the displayed strings (a
+                    // zero cleared above stays empty); the model is written once a value is typed.
+                    MainWindow.ObjViewModelBattery._displayMaxWEA = (sender as TextBox).Text;
                     parentWindow.DisplayMaxWEA = MainWindow.ObjViewModelBattery._displayMaxWEA;
                 }
                 else if (arrIndx == (int)MaxWeaPerDevEnum.perwea)
                 {
-                    MainWindow.AllDevices.MaxDevPerWEA = Convert.ToInt32((sender as TextBox).Text);
-                    MainWindow.ObjViewModelBattery._displayMaxDevPerWEA = MainWindow.AllDevices.MaxDevPerWEA.ToString();
+                    MainWindow.ObjViewModelBattery._displayMaxDevPerWEA = (sender as TextBox).Text;
                     parentWindow.DisplayMaxDevPerWEA = MainWindow.ObjViewModelBattery._displayMaxDevPerWEA;
                 }
 
@@ -186,7 +184,7 @@ namespace LoopCalc.Views
             {
                 if ((sender as TextBox).Background != MainWindow.colorBkgActTxtb)
                 {
-                    MainWindow.ObjViewModelBattery.backgroundColorBat[arrIndx] = MainWindow.colorBkgOnFocus;
+                    MainWindow.ObjViewModelBattery.backgroundColorBat[arrIndx] = MainWindow.colorBkgPassTxtb;
                     parentWindow.BackgroundColorBat = MainWindow.ObjViewModelBattery.backgroundColorBat;
                 }
 

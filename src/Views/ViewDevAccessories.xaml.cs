@@ -144,21 +144,15 @@ namespace LoopCalc.Views
             {
                 MainWindow.AllDevices.CountAccessories[MainWindow.AllDevices.LoopChoosen] = 0;
             }
-            MainWindow.AllDevices.CountModules[MainWindow.AllDevices.LoopChoosen] =
-                    MainWindow.AllDevices.CountModules[MainWindow.AllDevices.LoopChoosen] -
-                        MainWindow.AllDevices.CounterAccessories[MainWindow.AllDevices.LoopChoosen, arrIndx];
-            if (MainWindow.AllDevices.CountModules[MainWindow.AllDevices.LoopChoosen] < 0)
-            {
-                MainWindow.AllDevices.CountModules[MainWindow.AllDevices.LoopChoosen] = 0;
-            }
 
             if ((sender as TextBox).Text.Length > 0)
             {
-                // The 250 limit is checked against detectors, modules and sounders after this
+                // The 250 limit is checked against detectors, modules, accessories and sounders after this
                 // field's old count was removed, so only the new entry pushes the loop over; e.g.
                 // with 240 other devices and an entry of 30, the field is cut back.
                 if (((int)cr + MainWindow.AllDevices.CountDetectors[MainWindow.AllDevices.LoopChoosen] +
                         MainWindow.AllDevices.CountModules[MainWindow.AllDevices.LoopChoosen] +
+                            MainWindow.AllDevices.CountAccessories[MainWindow.AllDevices.LoopChoosen] +
                             MainWindow.AllDevices.CountSounders[MainWindow.AllDevices.LoopChoosen]) > 250)
                 {
                     (sender as TextBox).Text = (250 -
@@ -179,14 +173,10 @@ namespace LoopCalc.Views
                 parentWindow.DisplayAccessoryCounter = MainWindow.ObjViewModelLoopCalc.displayAccessoryCounter;
 
                 // Update loop devices counter
+                // Accessory index 1 is left out of the accessory total, and accessories stay out of
+                // the module total, as in the other views.
                 MainWindow.AllDevices.CountAccessories[MainWindow.AllDevices.LoopChoosen] = MainWindow.SumarizeDevices(MainWindow.AllDevices.CounterAccessories,
-                        MainWindow.AllDevices.LoopChoosen);
-                // Accessories are counted in the module total as well as in their own total, so
-                // the module total gets the new accessory sum added back after it was reduced
-                // above.
-                MainWindow.AllDevices.CountModules[MainWindow.AllDevices.LoopChoosen] =
-                        MainWindow.AllDevices.CountModules[MainWindow.AllDevices.LoopChoosen] +
-                            MainWindow.SumarizeDevices(MainWindow.AllDevices.CounterAccessories, MainWindow.AllDevices.LoopChoosen);
+                        MainWindow.AllDevices.LoopChoosen) - MainWindow.AllDevices.CounterAccessories[MainWindow.AllDevices.LoopChoosen, 1];
                 MainWindow.AllDevices.CountAllDevices[MainWindow.AllDevices.LoopChoosen] =
                     MainWindow.AllDevices.CountDetectors[MainWindow.AllDevices.LoopChoosen] +
                     MainWindow.AllDevices.CountModules[MainWindow.AllDevices.LoopChoosen] +

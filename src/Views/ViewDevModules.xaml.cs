@@ -233,11 +233,13 @@ namespace LoopCalc.Views
                 if (arrIndx == 18 || arrIndx == 19)
                 {
                     // Subtracting the value from itself sets this loop's WEA count to zero before
-                    // the new value is applied.
+                    // the new value is applied; the WEA total over all loops is summed again
+                    // without it, so the MaxWEA room below counts only the other WEA.
                     MainWindow.AllDevices.CounterWEA[MainWindow.AllDevices.LoopChoosen, arrIndx - 18] -=
                         MainWindow.AllDevices.CounterWEA[MainWindow.AllDevices.LoopChoosen, arrIndx - 18];
                     if (MainWindow.AllDevices.CounterWEA[MainWindow.AllDevices.LoopChoosen, arrIndx - 18] < 0)
                         MainWindow.AllDevices.CounterWEA[MainWindow.AllDevices.LoopChoosen, arrIndx - 18] = 0;
+                    MainWindow.AllDevices.CountAllWEA = MainWindow.SumarizeDevices_AllLoops(MainWindow.AllDevices.CounterWEA);
                 }
             }
             else if (inpIndx == 2)                                               // Accessories

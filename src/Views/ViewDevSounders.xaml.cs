@@ -299,7 +299,8 @@ namespace LoopCalc.Views
                 {
                     // Total devices on the loop, including this entry, must not exceed 250. When
                     // it would, the entry is cut to the space left. For example, with 240 devices
-                    // of which this row holds 5, the box becomes 250 - (240 - 5) = 15.
+                    // of which this row holds 5 (in either slot of a paired row), the box becomes
+                    // 250 - (240 - 5) = 15.
                     if ((int)dCnt
                         + MainWindow.AllDevices.CountDetectors[MainWindow.AllDevices.LoopChoosen]
                         + MainWindow.AllDevices.CountModules[MainWindow.AllDevices.LoopChoosen]
@@ -307,7 +308,8 @@ namespace LoopCalc.Views
                         + MainWindow.AllDevices.CountSounders[MainWindow.AllDevices.LoopChoosen] > 250)
                     {
                         (sender as TextBox).Text = (250
-                            - (MainWindow.AllDevices.CountAllDevices[MainWindow.AllDevices.LoopChoosen] - MainWindow.AllDevices.CounterSounders[MainWindow.AllDevices.LoopChoosen, arrIndx])).ToString();
+                            - (MainWindow.AllDevices.CountAllDevices[MainWindow.AllDevices.LoopChoosen] - MainWindow.AllDevices.CounterSounders[MainWindow.AllDevices.LoopChoosen, arrIndx]
+                            - (MainWindow.AllDevices.ArraySounders[arrIndx, 7] == "1" ? MainWindow.AllDevices.CounterSounders[MainWindow.AllDevices.LoopChoosen, arrIndx + 1] : 0))).ToString();
                         // Reparse so that the capped value, not the typed one, is stored below.
                         dCnt = double.Parse((sender as TextBox).Text.Replace(MainWindow.OTHER_DECIMAL_SEPARATOR_STR, MainWindow.OS_DECIMAL_SEPARATOR_STR));
                     }

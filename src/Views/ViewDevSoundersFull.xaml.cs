@@ -60,7 +60,7 @@ namespace LoopCalc.Views
         private void TextBox_GotFocus(object sender, RoutedEventArgs e)
         {
             param = (sender as TextBox).Tag.ToString();
-            MainWindow.ParseCommandParamFull(param, out sInpIndx, out sArrayIndx, out sLoopNr);
+            MainWindow.ParseCommandParamFull(param, ref sInpIndx, ref sArrayIndx, ref sLoopNr);
             loopNr = loopNrOut = MainWindow.AllDevices.LoopChoosen = int.Parse(sLoopNr);
             inpIndx = int.Parse(sInpIndx);
             arrIndx = int.Parse(sArrayIndx);
@@ -267,9 +267,9 @@ namespace LoopCalc.Views
                     if(((int)value + MainWindow.AllDevices.CountDetectors[loopNr] + MainWindow.AllDevices.CountModules[loopNr] + MainWindow.AllDevices.CountAccessories[loopNr] + MainWindow.AllDevices.CountSounders[loopNr]) > 250)
                     {
                         // The room is computed from CountAllDevices, the total stored at the last
-                        // KeyUp, with this field's current count added back so it is not counted
-                        // twice.
-                        sValue = (250 - (MainWindow.AllDevices.CountAllDevices[loopNr] - MainWindow.AllDevices.CounterSounders[loopNr, arrIndx])).ToString();
+                        // KeyUp, with this field's current count (both slots of a paired row) added
+                        // back so it is not counted twice.
+                        sValue = (250 - (MainWindow.AllDevices.CountAllDevices[loopNr] - MainWindow.AllDevices.CounterSounders[loopNr, arrIndx] - (MainWindow.AllDevices.ArraySounders[arrIndx, 7] == "1" ? MainWindow.AllDevices.CounterSounders[loopNr, arrIndx + 1] : 0))).ToString();
                         value = double.Parse(sValue.Replace(MainWindow.OTHER_DECIMAL_SEPARATOR_STR, MainWindow.OS_DECIMAL_SEPARATOR_STR));
                     }
                     else
