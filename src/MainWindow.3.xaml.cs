@@ -332,6 +332,38 @@ namespace LoopCalc
                 }
             }
         }
+        public string[] DisplayCableLenTo1stDeviceA
+        {
+            get
+            {
+                return ObjViewModelLoopCalc.displayCableLenTo1stDeviceA;
+            }
+            set
+            {
+                // Nulls are ignored here, as with BackgroundColorCS.
+                if (value != null)
+                {
+                    ObjViewModelLoopCalc.displayCableLenTo1stDeviceA = value;
+                    OnPropertyChanged("DisplayCableLenTo1stDeviceA");
+                }
+            }
+        }
+        public string[] DisplayCableLenTo1stDeviceB
+        {
+            get
+            {
+                return ObjViewModelLoopCalc.displayCableLenTo1stDeviceB;
+            }
+            set
+            {
+                // Nulls are ignored here, as with BackgroundColorCS.
+                if (value != null)
+                {
+                    ObjViewModelLoopCalc.displayCableLenTo1stDeviceB = value;
+                    OnPropertyChanged("DisplayCableLenTo1stDeviceB");
+                }
+            }
+        }
         public string[] DisplayCrossSecD1
         {
             get

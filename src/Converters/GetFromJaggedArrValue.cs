@@ -4,21 +4,25 @@ using System.Windows;
 namespace LoopCalc.Converters
 {
     /// <summary>
-    /// Multibinding converter for the per-loop arrays that are not text (brushes, flags):
-    ///     values[0] is the chosen loop, values[1] the array indexed [loop][row], the parameter the row
+    /// Multibinding converter for the per-loop arrays that are not text (brushes, flags, borders):
+    ///     values[0] is the chosen loop, values[1] the array indexed [loop][row] with the row as the
+    ///     parameter, or indexed [loop] with no parameter
     /// </summary>
     public class GetFromJaggedArrValue : System.Windows.Data.IMultiValueConverter
     {
         /// <summary>
-        /// Returns the element of the chosen loop; a flag becomes a Visibility when the target asks for one.
+        /// Returns the element of the chosen loop; a flag becomes a Visibility and a width a Thickness
+        /// when the target asks for one.
         /// </summary>
         public object Convert(object[] values, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            if (!(values[0] is string && values[1] is Array && parameter is string)) { return DependencyProperty.UnsetValue; }
+            if (!(values[0] is string && values[1] is Array)) { return DependencyProperty.UnsetValue; }
             int loop = int.Parse((string)values[0]);
             if (loop >= 8) { return DependencyProperty.UnsetValue; }
-            object value = ((Array)((Array)values[1]).GetValue(loop)).GetValue(int.Parse((string)parameter));
+            object value = ((Array)values[1]).GetValue(loop);
+            if (parameter is string) { value = ((Array)value).GetValue(int.Parse((string)parameter)); }
             if (targetType == typeof(Visibility) && value is bool) { return (bool)value ? Visibility.Visible : Visibility.Collapsed; }
+            if (targetType == typeof(Thickness) && value is int) { return new Thickness((int)value); }
             return value;
         }
         /// <summary>

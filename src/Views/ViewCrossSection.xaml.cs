@@ -252,10 +252,14 @@ namespace LoopCalc.Views {
                     case 1:
                         MainWindow.AllDevices.CableLenTo1stDeviceA[MainWindow.AllDevices.LoopChoosenOut] = (int)userVal;
                         (sender as TextBox).Text = userVal.ToString();
+                        MainWindow.ObjViewModelLoopCalc.displayCableLenTo1stDeviceA[MainWindow.AllDevices.LoopChoosenOut] = userVal.ToString();
+                        parentWindow.DisplayCableLenTo1stDeviceA = MainWindow.ObjViewModelLoopCalc.displayCableLenTo1stDeviceA;
                         break;
                     case 2:
                         MainWindow.AllDevices.CableLenTo1stDeviceB[MainWindow.AllDevices.LoopChoosenOut] = (int)userVal;
                         (sender as TextBox).Text = userVal.ToString();
+                        MainWindow.ObjViewModelLoopCalc.displayCableLenTo1stDeviceB[MainWindow.AllDevices.LoopChoosenOut] = userVal.ToString();
+                        parentWindow.DisplayCableLenTo1stDeviceB = MainWindow.ObjViewModelLoopCalc.displayCableLenTo1stDeviceB;
                         break;
                 }
                 // calculate CableCalculator

@@ -443,10 +443,8 @@ namespace LoopCalc.Views
 
             if (CheckInputs)
             {
-                // The minimum length is indexed by LoopChoosenOut, the loop that last had focus,
-                // not by loop. So the same minimum applies to all eight loops when this is called
-                // in a loop.
-                if (val < ModelHardware.Min_LoopLen_Value[MainWindow.AllDevices.LoopChoosenOut])
+                // Each loop is checked against its own minimum length.
+                if (val < ModelHardware.Min_LoopLen_Value[loop])
                 {
                     MainWindow.ObjViewModelLoopCalc._displayTooltips_Below[loop][2] = true;
                     MainWindow.ObjViewModelLoopCalc._displayTooltips_Above[loop][2] = false;
