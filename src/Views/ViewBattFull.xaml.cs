@@ -120,8 +120,8 @@ namespace LoopCalc.Views {
 
     // When clicking checkbox to Redundant Net on Power Tab
     private void ChbRedundantNet_Click(object sender, RoutedEventArgs e) {
-      // The checkbox handler indexes by its Tag. ChbRedundantNet has no Tag in the XAML, so
-      // Tag.ToString() would throw on a null Tag.
+      // The checkbox handler indexes by its Tag ("10"): the display array by the Tag, CounterPer by
+      // the Tag minus 8.
       int counter;
       if(int.TryParse(MainWindow.ObjViewModelBattery._displayPeripheryCounter[int.Parse((sender as CheckBox).Tag.ToString())], out counter))
         MainWindow.AllDevices.CounterPer[int.Parse((sender as CheckBox).Tag.ToString()) - 8] = counter;
