@@ -429,7 +429,8 @@ namespace LoopCalc.Views
             //kvôli mazaniu a písaniu do prázdneho textboxu - nenastane, že by hodnota bola validná a zároveň prázdna
             if (sValue.Length == 0)
             {
-                MainWindow.AllDevices.InputsBattery[arrIndx] = 0;
+                if (inpIndx == (int)InputsNum.bac)
+                    MainWindow.AllDevices.InputsBattery[arrIndx] = 0;
                 dValue = 0;
             }
             else if (ModelHardware.IsValidDouble(sValue))
