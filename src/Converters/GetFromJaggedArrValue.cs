@@ -4,7 +4,8 @@ using System.Windows;
 namespace LoopCalc.Converters
 {
     /// <summary>
-    /// Multibinding converter for the per-loop arrays that are not text (brushes, flags, borders):
+    /// Multibinding converter for the per-loop arrays that are never written back (brushes, flags,
+    ///     borders, and the texts whose source setter takes no null):
     ///     values[0] is the chosen loop, values[1] the array indexed [loop][row] with the row as the
     ///     parameter, or indexed [loop] with no parameter
     /// </summary>
@@ -26,7 +27,7 @@ namespace LoopCalc.Converters
             return value;
         }
         /// <summary>
-        /// Sends nothing back: the code-behind writes the arrays.
+        /// Sends nothing back (Binding.DoNothing for every source): the code-behind writes the arrays.
         /// </summary>
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
         {

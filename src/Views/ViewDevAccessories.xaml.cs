@@ -60,6 +60,8 @@ namespace LoopCalc.Views
                 MainWindow.ObjViewModelLoopCalc.backgroundColorAcc[MainWindow.AllDevices.LoopChoosen][arrIndx] = MainWindow.colorBkgOnFocus;
                 parentWindow.BackgroundColorAcc = MainWindow.ObjViewModelLoopCalc.backgroundColorAcc;
             }
+            // The text at focus time is kept so that a rejected keystroke restores this box's own text.
+            parentWindow.TabsTextPrev[2] = (sender as TextBox).Text;
         }
 
         private void TextBox_LostFocus(object sender, RoutedEventArgs e)
