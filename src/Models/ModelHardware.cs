@@ -494,6 +494,10 @@ namespace LoopCalc.Models
 			Array.Clear(CrossSecS1, 0, CrossSecS1.Length);
 			Array.Clear(CrossSecS2, 0, CrossSecS2.Length);
 			Array.Clear(Consumption, 0, Consumption.Length);
+			// The result codes of the loops go back to their start value too, so no code of the
+			// old inputs is left for a loop that is not calculated again (panel totals, exports).
+			Array.Clear(ModelLoopCalc.CalcResults, 0, ModelLoopCalc.CalcResults.Length);
+			Array.Clear(ModelLoopCalc.PrevCalcResults, 0, ModelLoopCalc.PrevCalcResults.Length);
 
 			Array.Clear(AmpersPer, 0, AmpersPer.Length);
 			Array.Clear(CounterPer, 0, CounterPer.Length);

@@ -84,6 +84,7 @@ namespace LoopCalc.Tests
             hardware.LoopLenD1[2] = 500;
             hardware.InputsBattery[(int)InputsBattery.fire] = 3;
             hardware.MaxWEA = 1;
+            ModelLoopCalc.PrevCalcResults[2] = ModelHardware.AllCalcResults.ERROR_OVERLOAD;
 
             hardware.PanelType = ModelHardware.PANEL_SIMPO;
             hardware.InitHardware(ModelHardware.PANEL_SIMPO);
@@ -93,6 +94,7 @@ namespace LoopCalc.Tests
             Assert.Equal(39, hardware.RcInput[2]);
             Assert.Equal((int)ModelSounder.ToneTypes.Pulses, hardware.ToneType[2]);
             Assert.Equal(0, hardware.LoopLenD1[2]);
+            Assert.Equal(0, (int)ModelLoopCalc.PrevCalcResults[2]);
             Assert.Equal(10, hardware.CableLenTo1stDeviceA[2]);
             Assert.Equal(ModelHardware.BATTERY_MIN_DEF_MAXES[ModelHardware.BATTERY_ON_FIRE, (int)rangeDefMinMax.def], hardware.InputsBattery[(int)InputsBattery.fire]);
             Assert.True(hardware.MaxWEA * hardware.MaxDevPerWEA <= ModelHardware.DevNumb && hardware.MaxWEA > 1);
