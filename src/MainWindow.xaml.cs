@@ -99,7 +99,7 @@ namespace LoopCalc
         const int SCROLL_PAGE_LOOPS = 350;
         const int SCROLL_PAGE_LOOPS_MAX = 700;
 
-        public bool mainWinExpanded = true;
+        public bool mainWinExpanded = false;
         private double MAINWIN_MINWIDTH_SWAP_ARROWFUNC; /// Ширина экрана до которой происходит 1-й из 3-х вариантов перезалива кнопок
 
         ViewModelDevDetectors vmDevDet;
