@@ -1,6 +1,8 @@
 using System;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 using System.Windows.Media;
 
 namespace NumericUpDown
@@ -33,6 +35,7 @@ namespace NumericUpDown
         public IntegerUpDown()
         {
             InitializeComponent();
+            DataObject.AddPastingHandler(PART_NumericTextBox, PART_NumericTextBox_Pasting);
         }
 
 
@@ -101,6 +104,28 @@ namespace NumericUpDown
                 nud.PART_NumericTextBox.Text = ((int)e.NewValue).ToString(nud.valueFormat);
             }
             nud.RaiseEvent(new RoutedPropertyChangedEventArgs<int>((int)e.OldValue, (int)e.NewValue, ValueChangedEvent));
+        }
+
+        /// <summary>
+        /// The box takes digits and signs only, typed or pasted: the views read its text with
+        /// Int32.Parse once it passes their number check, which a decimal separator also passes.
+        /// </summary>
+        private static bool IsIntegerText(string text)
+        {
+            return text.All(c => (c >= '0' && c <= '9') || c == '-' || c == '+');
+        }
+
+        private void PART_NumericTextBox_PreviewTextInput(object sender, TextCompositionEventArgs e)
+        {
+            e.Handled = !IsIntegerText(e.Text);
+        }
+
+        private void PART_NumericTextBox_Pasting(object sender, DataObjectPastingEventArgs e)
+        {
+            if (!(e.DataObject.GetData(DataFormats.UnicodeText) is string text) || !IsIntegerText(text))
+            {
+                e.CancelCommand();
+            }
         }
 
         private void ButtonUp_Click(object sender, RoutedEventArgs e)
