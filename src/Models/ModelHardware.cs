@@ -588,12 +588,18 @@ namespace LoopCalc.Models
 			if (string.IsNullOrEmpty(s)) {
 				return 0.0;
 			}
-			string os = DecimalSeparator.ToString();
 			double value;
-			if (double.TryParse(s.Replace(".", os).Replace(",", os), NumberStyles.Float, CultureInfo.CurrentCulture, out value)) {
+			if (double.TryParse(WithOsSeparator(s), NumberStyles.Float, CultureInfo.CurrentCulture, out value)) {
 				return value;
 			}
 			return 0.0;
+		}
+
+		/// <summary>
+		/// s with '.' and ',' both turned into the current culture's decimal separator.
+		/// </summary>
+		private static string WithOsSeparator(string s) {
+			return s.Replace('.', DecimalSeparator).Replace(',', DecimalSeparator);
 		}
 
 		/// <summary>
@@ -619,23 +625,7 @@ namespace LoopCalc.Models
 		/// earlier error, so that the edit that mends a loop is accepted.
 		/// </summary>
 		public static void ValidateOperand(int loopNr, string sValue) {
-			bool valid = !string.IsNullOrEmpty(sValue);
-			int digits = 0, separators = 0;
-			if (valid) {
-				foreach (char c in sValue) {
-					if (Numbers.IndexOf(c) >= 0) {
-						digits++;
-					} else if (c == '.' || c == ',') {
-						separators++;
-					} else {
-						valid = false;
-						break;
-					}
-				}
-			}
-			if (digits == 0 || separators > 1) {
-				valid = false;
-			}
+			bool valid = !string.IsNullOrEmpty(sValue) && IsValidDouble(WithOsSeparator(sValue));
 			ModelLoopCalc.CalcResults[loopNr] = valid ? AllCalcResults.NO_ERROR : AllCalcResults.ERROR_INVALID_INPUT;
 		}
 

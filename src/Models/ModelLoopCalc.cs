@@ -105,18 +105,13 @@ namespace LoopCalc.Models
 			#endregion
 
 			#region Cable mode
-			if (inputIndex == ViewModelLoopCalc.INPUT_LOOPLENGTH) {
-				calcMode = MODE_LOOPLEN;
-			} else if (inputIndex == ViewModelLoopCalc.INPUT_CROSSSECTION) {
-				if (value == MODE_CROSSSEC.ToString()) {
-					calcMode = MODE_CROSSSEC;
-				} else if (value == MODE_RC.ToString()) {
-					calcMode = MODE_RC;
-				}
-			} else if (MainWindow.ObjViewModelLoopCalc._displayInputNr == MODE_LOOPLEN.ToString()) {
+			if (inputIndex == ViewModelLoopCalc.INPUT_LOOPLENGTH
+					|| (inputIndex != ViewModelLoopCalc.INPUT_CROSSSECTION && MainWindow.ObjViewModelLoopCalc._displayInputNr == MODE_LOOPLEN.ToString())) {
 				calcMode = MODE_LOOPLEN;
 			} else {
-				if (value != MODE_CROSSSEC.ToString() && value != MODE_RC.ToString()) {
+				// Cross-section or Rc: the starter comes with INPUT_CROSSSECTION, else the value
+				// if it names a mode, else the loop's starter.
+				if (inputIndex != ViewModelLoopCalc.INPUT_CROSSSECTION && value != MODE_CROSSSEC.ToString() && value != MODE_RC.ToString()) {
 					value = MainWindow.ObjViewModelLoopCalc._displayCsRcCalcStarter[loopOut];
 				}
 				if (value == MODE_CROSSSEC.ToString()) {
