@@ -72,11 +72,11 @@ namespace LoopCalc.Models
 		}
 
 		/// <summary>
-		/// Calculates one loop: the loop current of loopIn into Consumption[loopIn], the cable
-		/// results at loopOut (longest loops from the cross-section or Rc, or smallest
+		/// Calculates one loop: the loop current of loopIn into Consumption[loopIn], both cable
+		/// result sets at loopOut (longest loops from the cross-section or Rc, and smallest
 		/// cross-sections from the loop length) and Min_LoopLen_Value[loopOut], and the result code
-		/// into CalcResults[loopIn] and PrevCalcResults[loopIn]. inputIndex is one of
-		/// ViewModelLoopCalc.INPUT_*; with INPUT_CROSSSECTION value is the starter ("0"
+		/// of the cable mode's set into CalcResults[loopIn] and PrevCalcResults[loopIn]. inputIndex
+		/// is one of ViewModelLoopCalc.INPUT_*; with INPUT_CROSSSECTION value is the starter ("0"
 		/// cross-section, "1" Rc, "-1" neither), with INPUT_LOOPLENGTH it is the length field that
 		/// changed, otherwise it is the mode.
 		/// </summary>
@@ -85,8 +85,8 @@ namespace LoopCalc.Models
 			double[] LoopsNormalCurrent = new double[8];
 			double[] LoopsFireCurrent = new double[8];
 			int ActivatedModulesFire = 0;
-			int calcMode = MODE_NONE;
-			bool cableCalculated = false;
+			int csRcMode = MODE_NONE;
+			bool lengthsCalculated = false;
 
 			if (loopIn < 0 || loopIn > 7 || loopOut < 0 || loopOut > 7) {
 				return;
@@ -105,20 +105,22 @@ namespace LoopCalc.Models
 			#endregion
 
 			#region Cable mode
+			// The longest loops come from the cross-section or Rc: the starter comes with
+			// INPUT_CROSSSECTION, else the value if it names a mode, else the loop's starter.
+			if (inputIndex == ViewModelLoopCalc.INPUT_LOOPLENGTH
+					|| (inputIndex != ViewModelLoopCalc.INPUT_CROSSSECTION && value != MODE_CROSSSEC.ToString() && value != MODE_RC.ToString())) {
+				value = MainWindow.ObjViewModelLoopCalc._displayCsRcCalcStarter[loopOut];
+			}
+			if (value == MODE_CROSSSEC.ToString()) {
+				csRcMode = MODE_CROSSSEC;
+			} else if (value == MODE_RC.ToString()) {
+				csRcMode = MODE_RC;
+			}
+			// The cable mode picks the set that decides the result code.
+			int calcMode = csRcMode;
 			if (inputIndex == ViewModelLoopCalc.INPUT_LOOPLENGTH
 					|| (inputIndex != ViewModelLoopCalc.INPUT_CROSSSECTION && MainWindow.ObjViewModelLoopCalc._displayInputNr == MODE_LOOPLEN.ToString())) {
 				calcMode = MODE_LOOPLEN;
-			} else {
-				// Cross-section or Rc: the starter comes with INPUT_CROSSSECTION, else the value
-				// if it names a mode, else the loop's starter.
-				if (inputIndex != ViewModelLoopCalc.INPUT_CROSSSECTION && value != MODE_CROSSSEC.ToString() && value != MODE_RC.ToString()) {
-					value = MainWindow.ObjViewModelLoopCalc._displayCsRcCalcStarter[loopOut];
-				}
-				if (value == MODE_CROSSSEC.ToString()) {
-					calcMode = MODE_CROSSSEC;
-				} else if (value == MODE_RC.ToString()) {
-					calcMode = MODE_RC;
-				}
 			}
 			#endregion
 
@@ -134,49 +136,45 @@ namespace LoopCalc.Models
 			// Assumption: the shortest loop is the two lead-ins.
 			ModelHardware.Min_LoopLen_Value[loopOut] = A + B;
 
-			if (calcMode == MODE_CROSSSEC || calcMode == MODE_RC) {
-				// Resistance of one conductor, Ω/m.
-				double r = 0.0;
-				if (calcMode == MODE_CROSSSEC) {
-					if (MainWindow.AllDevices.CrossSecInput[loopOut] > 0.0) {
-						r = CU_RESISTIVITY / MainWindow.AllDevices.CrossSecInput[loopOut];
-					}
-				} else {
-					r = MainWindow.AllDevices.RcInput[loopOut] / 1000.0;
+			// Resistance of one conductor, Ω/m; no starter gives 0, so the lengths are zeros.
+			double r = 0.0;
+			if (csRcMode == MODE_CROSSSEC) {
+				if (MainWindow.AllDevices.CrossSecInput[loopOut] > 0.0) {
+					r = CU_RESISTIVITY / MainWindow.AllDevices.CrossSecInput[loopOut];
 				}
-				MainWindow.AllDevices.LoopLenD1[loopOut] = 0;
-				MainWindow.AllDevices.LoopLenD2[loopOut] = 0;
-				MainWindow.AllDevices.LoopLenS1[loopOut] = 0;
-				MainWindow.AllDevices.LoopLenS2[loopOut] = 0;
-				if (!noDevices && r > 0.0 && I > 0.0) {
-					// Lfull: the distance at which all of I would use up dU; spread evenly, the
-					// device section may be 2 · (Lfull − lead-in) long.
-					double Lfull = dU / (2.0 * r * I);
-					// Assumption: S1 and S2 are the class A loop fed from side A or side B only
-					// (after a break); D1 (class A) is the shorter of them, D2 is the class B line
-					// fed from side A.
-					MainWindow.AllDevices.LoopLenS1[loopOut] = LengthMetres(A + B + 2.0 * (Lfull - A));
-					MainWindow.AllDevices.LoopLenS2[loopOut] = LengthMetres(A + B + 2.0 * (Lfull - B));
-					MainWindow.AllDevices.LoopLenD1[loopOut] = Math.Min(MainWindow.AllDevices.LoopLenS1[loopOut], MainWindow.AllDevices.LoopLenS2[loopOut]);
-					MainWindow.AllDevices.LoopLenD2[loopOut] = LengthMetres(A + 2.0 * (Lfull - A));
-					cableCalculated = true;
-				}
-			} else if (calcMode == MODE_LOOPLEN) {
-				double L = MainWindow.AllDevices.LoopLenInput[loopOut];
-				MainWindow.AllDevices.CrossSecD1[loopOut] = 0.0;
-				MainWindow.AllDevices.CrossSecD2[loopOut] = 0.0;
-				MainWindow.AllDevices.CrossSecS1[loopOut] = 0.0;
-				MainWindow.AllDevices.CrossSecS2[loopOut] = 0.0;
-				if (!noDevices) {
-					// A loop shorter than its lead-ins (or no length) has no cross-section: 0.
-					if (L > 0.0 && L >= A + B) {
-						double Ldev = L - A - B;
-						MainWindow.AllDevices.CrossSecS1[loopOut] = CrossSection(I, A + Ldev / 2.0, dU);
-						MainWindow.AllDevices.CrossSecS2[loopOut] = CrossSection(I, B + Ldev / 2.0, dU);
-						MainWindow.AllDevices.CrossSecD1[loopOut] = Math.Max(MainWindow.AllDevices.CrossSecS1[loopOut], MainWindow.AllDevices.CrossSecS2[loopOut]);
-						MainWindow.AllDevices.CrossSecD2[loopOut] = CrossSection(I, A + (L - A) / 2.0, dU);
-					}
-					cableCalculated = true;
+			} else if (csRcMode == MODE_RC) {
+				r = MainWindow.AllDevices.RcInput[loopOut] / 1000.0;
+			}
+			MainWindow.AllDevices.LoopLenD1[loopOut] = 0;
+			MainWindow.AllDevices.LoopLenD2[loopOut] = 0;
+			MainWindow.AllDevices.LoopLenS1[loopOut] = 0;
+			MainWindow.AllDevices.LoopLenS2[loopOut] = 0;
+			if (!noDevices && r > 0.0 && I > 0.0) {
+				// Lfull: the distance at which all of I would use up dU; spread evenly, the
+				// device section may be 2 · (Lfull − lead-in) long.
+				double Lfull = dU / (2.0 * r * I);
+				// Assumption: S1 and S2 are the class A loop fed from side A or side B only
+				// (after a break); D1 (class A) is the shorter of them, D2 is the class B line
+				// fed from side A.
+				MainWindow.AllDevices.LoopLenS1[loopOut] = LengthMetres(A + B + 2.0 * (Lfull - A));
+				MainWindow.AllDevices.LoopLenS2[loopOut] = LengthMetres(A + B + 2.0 * (Lfull - B));
+				MainWindow.AllDevices.LoopLenD1[loopOut] = Math.Min(MainWindow.AllDevices.LoopLenS1[loopOut], MainWindow.AllDevices.LoopLenS2[loopOut]);
+				MainWindow.AllDevices.LoopLenD2[loopOut] = LengthMetres(A + 2.0 * (Lfull - A));
+				lengthsCalculated = true;
+			}
+			double L = MainWindow.AllDevices.LoopLenInput[loopOut];
+			MainWindow.AllDevices.CrossSecD1[loopOut] = 0.0;
+			MainWindow.AllDevices.CrossSecD2[loopOut] = 0.0;
+			MainWindow.AllDevices.CrossSecS1[loopOut] = 0.0;
+			MainWindow.AllDevices.CrossSecS2[loopOut] = 0.0;
+			if (!noDevices) {
+				// A loop shorter than its lead-ins (or no length) has no cross-section: 0.
+				if (L > 0.0 && L >= A + B) {
+					double Ldev = L - A - B;
+					MainWindow.AllDevices.CrossSecS1[loopOut] = CrossSection(I, A + Ldev / 2.0, dU);
+					MainWindow.AllDevices.CrossSecS2[loopOut] = CrossSection(I, B + Ldev / 2.0, dU);
+					MainWindow.AllDevices.CrossSecD1[loopOut] = Math.Max(MainWindow.AllDevices.CrossSecS1[loopOut], MainWindow.AllDevices.CrossSecS2[loopOut]);
+					MainWindow.AllDevices.CrossSecD2[loopOut] = CrossSection(I, A + (L - A) / 2.0, dU);
 				}
 			}
 			#endregion
@@ -211,7 +209,7 @@ namespace LoopCalc.Models
 				result = ModelHardware.AllCalcResults.ERROR_DEV_PER_WEA_EXCEEDS_LIMIT;
 			} else if (Math.Max(LoopsNormalCurrent[loopIn], LoopsFireCurrent[loopIn]) > loopLimit) {
 				result = ModelHardware.AllCalcResults.ERROR_OVERLOAD;
-			} else if (cableCalculated && calcMode == MODE_LOOPLEN) {
+			} else if (calcMode == MODE_LOOPLEN) {
 				double[] crossSecs = new double[] { MainWindow.AllDevices.CrossSecD1[loopOut], MainWindow.AllDevices.CrossSecD2[loopOut],
 					MainWindow.AllDevices.CrossSecS1[loopOut], MainWindow.AllDevices.CrossSecS2[loopOut] };
 				bool allAboveMax = true, allBelowMin = true;
@@ -226,7 +224,7 @@ namespace LoopCalc.Models
 				} else if (allBelowMin) {
 					result = ModelHardware.AllCalcResults.ERROR_ALL_CS_BELOW_MIN;
 				}
-			} else if (cableCalculated) {
+			} else if (lengthsCalculated) {
 				int[] lengths = new int[] { MainWindow.AllDevices.LoopLenD1[loopOut], MainWindow.AllDevices.LoopLenD2[loopOut],
 					MainWindow.AllDevices.LoopLenS1[loopOut], MainWindow.AllDevices.LoopLenS2[loopOut] };
 				bool allZero = true, allShort = true;
