@@ -47,9 +47,9 @@ namespace LoopCalc.Views
         {
             param = ((TextBox)sender).Tag.ToString();
             MainWindow.ParseCommandParamFull(in param, ref sInpIndx, ref sArrayIndx, ref sLoopNr);
-            // The chosen loop is stored globally so other panels and the loop display follow this
-            // field.
-            loopNr = loopNrOut = MainWindow.AllDevices.LoopChoosen = int.Parse(sLoopNr);
+            // The chosen loop is stored globally, in all four loop indices, so other panels, the
+            // loop display and the model follow this field.
+            loopNr = loopNrOut = MainWindow.AllDevices.LoopChoosen = MainWindow.AllDevices.LoopChoosenOut = int.Parse(sLoopNr);
             inpIndx = int.Parse(sInpIndx);
             arrIndx = int.Parse(sArrayIndx);
 
@@ -231,9 +231,9 @@ namespace LoopCalc.Views
                 // from cross section or from the second input, 2 checks the cross section from
                 // loop length.
                 if (MainWindow.ObjViewModelLoopCalc._displayInputNr == "0")
-                { MainWindow.ObjViewLineFull.CheckResult_LL(parentWindow, inpIndx, MainWindow.AllDevices.CrossSecInput[loopNr], int.Parse(parentWindow.DisplayClassNr), true, loopNr); } 
+                { MainWindow.ObjViewLineFull.CheckResult_LL(parentWindow, 0, MainWindow.AllDevices.CrossSecInput[loopNr], int.Parse(parentWindow.DisplayClassNr), true, loopNr); } 
                 else if (MainWindow.ObjViewModelLoopCalc._displayInputNr == "1")
-                { MainWindow.ObjViewLineFull.CheckResult_LL(parentWindow, inpIndx, MainWindow.AllDevices.RcInput[loopNr], int.Parse(parentWindow.DisplayClassNr), true, loopNr); } 
+                { MainWindow.ObjViewLineFull.CheckResult_LL(parentWindow, 1, MainWindow.AllDevices.RcInput[loopNr], int.Parse(parentWindow.DisplayClassNr), true, loopNr); } 
                 else if (MainWindow.ObjViewModelLoopCalc._displayInputNr == "2")
                 { MainWindow.ObjViewLineFull.CheckResult_CS(parentWindow, MainWindow.AllDevices.LoopLenInput[loopNr], int.Parse(parentWindow.DisplayClassNr), true, loopNr); }
 

@@ -68,9 +68,9 @@ namespace LoopCalc.Views {
         {
             param = (sender as TextBox).Tag.ToString();
             MainWindow.ParseCommandParamFull(param, ref sInpIndx, ref sArrayIndx, ref sLoopNr);
-            // The parsed loop number is also written to AllDevices.LoopChoosen, and LostFocus
-            // indexes CounterDevPerWEA with that shared value rather than with loopNr.
-            loopNr = loopNrOut = MainWindow.AllDevices.LoopChoosen = int.Parse(sLoopNr);
+            // The parsed loop number is written into the four loop indices at once; LostFocus
+            // indexes CounterDevPerWEA with the shared AllDevices.LoopChoosen.
+            loopNr = loopNrOut = MainWindow.AllDevices.LoopChoosen = MainWindow.AllDevices.LoopChoosenOut = int.Parse(sLoopNr);
             inpIndx = int.Parse(sInpIndx);
             arrIndx = int.Parse(sArrayIndx);
             // A box already coloured as active keeps its colour; only a passive box is switched to
@@ -604,11 +604,11 @@ namespace LoopCalc.Views {
             parentWindow.DisplayCalcResults(loopNr, loopNrOut);
             if (MainWindow.ObjViewModelLoopCalc._displayInputNr == "0")
             {
-                MainWindow.ObjViewLineFull.CheckResult_LL(parentWindow, inpIndx, MainWindow.AllDevices.CrossSecInput[loopNr], int.Parse(parentWindow.DisplayClassNr), true, loopNr);
+                MainWindow.ObjViewLineFull.CheckResult_LL(parentWindow, 0, MainWindow.AllDevices.CrossSecInput[loopNr], int.Parse(parentWindow.DisplayClassNr), true, loopNr);
             }
             else if (MainWindow.ObjViewModelLoopCalc._displayInputNr == "1")
             {
-                MainWindow.ObjViewLineFull.CheckResult_LL(parentWindow, inpIndx, MainWindow.AllDevices.RcInput[loopNr], int.Parse(parentWindow.DisplayClassNr), true, loopNr);
+                MainWindow.ObjViewLineFull.CheckResult_LL(parentWindow, 1, MainWindow.AllDevices.RcInput[loopNr], int.Parse(parentWindow.DisplayClassNr), true, loopNr);
             }
             else if (MainWindow.ObjViewModelLoopCalc._displayInputNr == "2")
             {

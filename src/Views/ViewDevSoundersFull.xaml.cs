@@ -61,7 +61,7 @@ namespace LoopCalc.Views
         {
             param = (sender as TextBox).Tag.ToString();
             MainWindow.ParseCommandParamFull(param, ref sInpIndx, ref sArrayIndx, ref sLoopNr);
-            loopNr = loopNrOut = MainWindow.AllDevices.LoopChoosen = int.Parse(sLoopNr);
+            loopNr = loopNrOut = MainWindow.AllDevices.LoopChoosen = MainWindow.AllDevices.LoopChoosenOut = int.Parse(sLoopNr);
             inpIndx = int.Parse(sInpIndx);
             arrIndx = int.Parse(sArrayIndx);
 
@@ -491,11 +491,11 @@ namespace LoopCalc.Views
             // "2" loop length.
             if(MainWindow.ObjViewModelLoopCalc._displayInputNr == "0")
             {
-                MainWindow.ObjViewLineFull.CheckResult_LL(parentWindow, inpIndx, MainWindow.AllDevices.CrossSecInput[loopNr], int.Parse(parentWindow.DisplayClassNr), true, loopNr);
+                MainWindow.ObjViewLineFull.CheckResult_LL(parentWindow, 0, MainWindow.AllDevices.CrossSecInput[loopNr], int.Parse(parentWindow.DisplayClassNr), true, loopNr);
             }
             else if(MainWindow.ObjViewModelLoopCalc._displayInputNr == "1")
             {
-                MainWindow.ObjViewLineFull.CheckResult_LL(parentWindow, inpIndx, MainWindow.AllDevices.RcInput[loopNr], int.Parse(parentWindow.DisplayClassNr), true, loopNr);
+                MainWindow.ObjViewLineFull.CheckResult_LL(parentWindow, 1, MainWindow.AllDevices.RcInput[loopNr], int.Parse(parentWindow.DisplayClassNr), true, loopNr);
             }
             else if(MainWindow.ObjViewModelLoopCalc._displayInputNr == "2")
             {
