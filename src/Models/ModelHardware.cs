@@ -501,9 +501,6 @@ namespace LoopCalc.Models
 
 			Array.Clear(AmpersPer, 0, AmpersPer.Length);
 			Array.Clear(CounterPer, 0, CounterPer.Length);
-			for (int per = 0; per < (int)ModelPeriphery.Peripheries.Number; per++) {
-				PERIPHERY_MINIMAXES[per, (int)Define_Constants_LoopCalc.MINI_MAXI_Indexes.MINI] = 0.0;
-			}
 			PERIPHERY_MINIMAXES[(int)ModelPeriphery.Peripheries.Pan_FireR_OnFire, (int)Define_Constants_LoopCalc.MINI_MAXI_Indexes.MAXI] = MAX_Fire_R_P[activePanel];
 			PERIPHERY_MINIMAXES[(int)ModelPeriphery.Peripheries.Pan_FireP_OnFire, (int)Define_Constants_LoopCalc.MINI_MAXI_Indexes.MAXI] = MAX_Fire_R_P[activePanel];
 			PERIPHERY_MINIMAXES[(int)ModelPeriphery.Peripheries.Pan_SND_OnFire, (int)Define_Constants_LoopCalc.MINI_MAXI_Indexes.MAXI] = MAX_SND[activePanel];

@@ -88,10 +88,6 @@ namespace LoopCalc.Models
 			int csRcMode = MODE_NONE;
 			bool lengthsCalculated = false;
 
-			if (loopIn < 0 || loopIn > 7 || loopOut < 0 || loopOut > 7) {
-				return;
-			}
-
 			#region Loop current
 			// The battery calculation's per-loop sum, for loopIn only: every loop counted (4 panel
 			// and 4 extender loops, 8 on SIMPO), not clamped. The values are in mA.
