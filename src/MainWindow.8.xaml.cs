@@ -318,9 +318,10 @@ namespace LoopCalc
                         AllDevices.CounterPer[i] = 0;
                         ObjViewModelBattery._displayPeripheryCounter[8 + i] = "0";
                     }
-                    else
+                    else if (int.TryParse(ObjViewModelBattery._displayPeripheryCounter[8 + i], out int count))
                     {
-                        AllDevices.CounterPer[i] = int.Parse(ObjViewModelBattery._displayPeripheryCounter[8 + i]);
+                        // A relay type's name (ViewBattFull CbRelays) is no count: the count stays, as there.
+                        AllDevices.CounterPer[i] = count;
                     }
 
                 for (int i = 0; i < DisplayInputsBattery.Length; i++)

@@ -1923,9 +1923,10 @@ namespace LoopCalc.Models
 
             Dictionary<string, ICellStyle> styles = CreateStyles(hssfworkbook);
 
-            // The sheet is named after the file name without its extension, and the same text is
-            // written in the project-name cell.
-            ISheet sheet = hssfworkbook.CreateSheet(Path.GetFileNameWithoutExtension(fileName));
+            // The sheet is named after the file name without its extension, made a valid sheet
+            // name (at most 31 characters, no [ ] : * ? / \); the whole name is written in the
+            // project-name cell.
+            ISheet sheet = hssfworkbook.CreateSheet(WorkbookUtil.CreateSafeSheetName(Path.GetFileNameWithoutExtension(fileName)));
             // Column A is kept narrow as a left margin; every table starts at column B. 768 / 256
             // gives a width of about three characters.
             sheet.SetColumnWidth(0, 768);

@@ -222,7 +222,8 @@ namespace LoopCalc.Views {
 
       // Battery accumulator by combo box
       else if(inpIndx == 11) {
-        // int.Parse throws on empty or non-integer text.
+        // The box holds a whole number; its text is the rollback text while it is edited.
+        parentWindow.TabsTextPrev[7] = (sender as TextBox).Text;
         numberBox.NudValue = int.Parse((sender as TextBox).Text);
         numberBox.BackgroundColorNud = MainWindow.colorBkgOnFocus;
       }
@@ -306,8 +307,7 @@ namespace LoopCalc.Views {
             // Invalid input -> reset to previous
             (sender as TextBox).Text = parentWindow.TabsTextPrev[7];
         }
-        // int.Parse throws if the restored text is a decimal, since IsValidDouble also accepts
-        // non-integers.
+        // A restored text is the capacity's own whole number, kept when the box took the focus.
         numberBox.NudValue = int.Parse((sender as TextBox).Text);
       }
     }

@@ -111,7 +111,12 @@ namespace LoopCalc.Views
 
 
             string sValue = (sender as TextBox).Text;
-            if (ModelHardware.IsValidDouble(sValue))
+            if (inpIndx == (int)InputsNum.accum)
+            {   // The capacity box holds a whole number: it is neither cleared nor rolled back here,
+                // and its own text becomes the rollback text, as in ViewBattFull.
+                parentWindow.TabsTextPrev[(int)HardwareTab._battery] = sValue;
+            }
+            else if (ModelHardware.IsValidDouble(sValue))
             {   // sval je validný na prevod
                 // A zero value is cleared so the user can type at once. The valid text is still
                 // saved as the rollback value.
