@@ -57,7 +57,14 @@ namespace LoopCalc
         private void Application_Startup(object sender, StartupEventArgs e)
         {
             Language = Settings.Default.DefaultLanguage;
-            new MainWindow().Show();
+            // The splash shows while the main window is built. WPF makes the first window created
+            // (the splash) the MainWindow; the views bind Application.Current.MainWindow, so the
+            // main window takes its place before it is shown.
+            var splash = new SplashScreenWindow();
+            splash.Show();
+            MainWindow = new MainWindow();
+            MainWindow.Show();
+            splash.Close();
         }
     }
 }

@@ -432,6 +432,8 @@ namespace LoopCalc
 
 					ObjViewModelLoopCalc._hamenuCompact = Boolean.FalseString;
 					HamenuCompact = ObjViewModelLoopCalc._hamenuCompact;
+					// The compact opening ended with openHamenu false; the timer must open, not close.
+					openHamenu = true;
 				}
 				else
 				{
