@@ -2030,11 +2030,9 @@ namespace LoopCalc.Models
             rowCnt += 2;
             FillCapacities(panelName, sheet, ref row, ref rowCnt, ref cell, ref cra, styles);
 
-            // File.Create overwrites an existing file. The stream is closed only if Write
-            // succeeds, because no try/finally surrounds it.
-            FileStream fileStream = File.Create(fileName);
-            hssfworkbook.Write(fileStream, false);
-            fileStream.Close();
+            // File.Create overwrites an existing file. The stream is closed even if Write fails.
+            using (FileStream fileStream = File.Create(fileName))
+                hssfworkbook.Write(fileStream, false);
         }
 
         /// <summary>

@@ -288,7 +288,7 @@ namespace LoopCalc.Models
 					detectors[j++, 2] += ModulesCounter;
 
 					ModulesCounter = MainWindow.AllDevices.CounterAccessories[i, 1];
-					LoopsFireCurrent[i] += ModulesCounter * Double.Parse(MainWindow.AllDevices.ArrayAccessories[1, 3]);
+					LoopsFireCurrent[i] += ModulesCounter * Double.Parse(MainWindow.AllDevices.ArrayAccessories[1, 2]);
 					// Sorts only the six line-capable detector rows, highest fire current first,
 					// with ties ordered by lower standby current first. The line-sensor pass below
 					// then loads its devices onto the highest-drawing detectors.
@@ -331,9 +331,9 @@ namespace LoopCalc.Models
 									DetectorsNmbr++;
 									break;
 								}
-								// This adds only the fire current to the whole row. In the split
-								// branch above, both currents are added.
+								// The whole row takes both currents, as in the split branch above.
 								detectors[j, 0] += Double.Parse(MainWindow.AllDevices.ArrayDetectors[9, 2]);
+								detectors[j, 1] += Double.Parse(MainWindow.AllDevices.ArrayDetectors[9, 3]);
 								LsTempCounter -= (int)detectors[j, 2];
 							}
 						}
@@ -377,7 +377,8 @@ namespace LoopCalc.Models
 		}
 		/// <summary>
 		/// Sums standby and fire current per loop for the non-SIMPO panels, in mA, and then
-		/// converts to A. The return value is always the Result_OK captured on entry.
+		/// converts to A. It returns the first loop above the loop current limit, or the
+		/// Result_OK captured on entry when no loop is above it.
 		/// </summary>
 		private int LoopsLoad(ref double[] LoopsNormalCurrent, ref double[] LoopsFireCurrent, 
 			ref int ActivatedModulesNormal, ref int ActivatedModulesFire,
@@ -424,10 +425,11 @@ namespace LoopCalc.Models
 				MainWindow.AllDevices.BattDebugValues[pDebug].Value=LoopsFireCurrent[i];
 				pDebug++;
 
-				// A loop above the limit is clamped to MaxLoopCurrent in both modes instead of
-				// failing. CalcResultBatt is set to -1 only on the branch where neither value
-				// exceeds the limit.
+				// A loop above the limit is clamped to MaxLoopCurrent in both modes, and the first
+				// such loop is returned, so Calculate reports it as overloaded. CalcResultBatt is
+				// set to -1 only on the branch where neither value exceeds the limit.
 				if (LoopsNormalCurrent[i] > MaxLoopCurrent || LoopsFireCurrent[i] > MaxLoopCurrent) {
+					result = Math.Min(result, i);
 					LoopsNormalCurrent[i] = Math.Min(LoopsNormalCurrent[i], MaxLoopCurrent);
 					LoopsFireCurrent[i] = Math.Min(LoopsFireCurrent[i], MaxLoopCurrent);
 				} else {
@@ -713,6 +715,7 @@ namespace LoopCalc.Models
 									break;
 								}
 								detectors[j, 0] += Double.Parse(MainWindow.AllDevices.ArrayDetectors[9, 2]);
+								detectors[j, 1] += Double.Parse(MainWindow.AllDevices.ArrayDetectors[9, 3]);
 								LsTempCounter -= (int)detectors[j, 2];
 							}
 						}
@@ -774,8 +777,7 @@ namespace LoopCalc.Models
 				}
 
 				ModulesCounter = MainWindow.AllDevices.CounterAccessories[i, 1];
-				// Accessory 1 uses its fire column, 2, here. LoopsLoad uses column 3 in both
-				// modes.
+				// Accessory 1 uses its fire column, 2, here, as in LoopLoad.
 				LoopsFireCurrent[i] += ModulesCounter * Double.Parse(MainWindow.AllDevices.ArrayAccessories[1, 2]);
 			}
 		}
@@ -828,6 +830,7 @@ namespace LoopCalc.Models
 				pDebug++;
 
 				if (LoopsNormalCurrent[i] > MaxLoopCurrent || LoopsFireCurrent[i] > MaxLoopCurrent) {
+					result = Math.Min(result, i);
 					LoopsNormalCurrent[i] = Math.Min(LoopsNormalCurrent[i], MaxLoopCurrent);
 					LoopsFireCurrent[i] = Math.Min(LoopsFireCurrent[i], MaxLoopCurrent);
 				} else {
@@ -977,7 +980,6 @@ namespace LoopCalc.Models
 			outExp_24V_OnFire = MainWindow.AllDevices.AmpersPer[7];
 			
 			Relays_OnFire = MainWindow.AllDevices.CounterPer[0];
-			PanelZones_OnFire = MainWindow.AllDevices.CounterPer[1];
 			RedundantNetworkBoard_OnDuty = MainWindow.AllDevices.CounterPer[2];
 
 			Relays_OnDuty = 0;
@@ -1002,8 +1004,7 @@ namespace LoopCalc.Models
 				this.CONSUM_LED = ModelBattCalc.CONSUM_LED_Arr[1];
 				this.Pan_C1 = Pan_C1_Arr[1];
 				// This overwrites the user's fire-zone count with the fixed value for the panel
-				// type. PanelZones_OnFire has already been read above, so the current run uses the
-				// old value and the fixed value takes effect on the next run.
+				// type. PanelZones_OnFire is read after this switch, so the current run uses it.
 				MainWindow.AllDevices.CounterPer[1] = ModelBattCalc.FireZones_Pan[1];
 				break;
 
@@ -1018,7 +1019,7 @@ namespace LoopCalc.Models
 				// On SIMPO the backlight time is capped at both its default maximum and the
 				// on-duty time. A backlight longer than the duty time would make the no-backlight
 				// share negative.
-				time_OnDuty_Backlight = Math.Min(ModelHardware.BATTERY_MIN_DEF_MAXES[ ModelHardware.BATTERY_ON_DUTY_BACKLIGHT, 1 ], MainWindow.AllDevices.InputsBattery[ ModelHardware.BATTERY_ON_DUTY ]);
+				time_OnDuty_Backlight = Math.Min(time_OnDuty_Backlight, Math.Min(ModelHardware.BATTERY_MIN_DEF_MAXES[ ModelHardware.BATTERY_ON_DUTY_BACKLIGHT, 1 ], MainWindow.AllDevices.InputsBattery[ ModelHardware.BATTERY_ON_DUTY ]));
 				break;
 
 			default:
@@ -1031,10 +1032,12 @@ namespace LoopCalc.Models
 				MainWindow.AllDevices.CounterPer[1] = ModelBattCalc.FireZones_Pan[0];
 				break;
 			}
+			PanelZones_OnFire = MainWindow.AllDevices.CounterPer[1];
 
 			// Result_OK must be set before the load methods run, because they return the value
-			// current at their entry.
-			Result_OK = PanLoops + ExtLoops;
+			// current at their entry. It is one past the last loop index, so every overloaded
+			// loop they return lies below it.
+			Result_OK = LoopsNormalCurrent.Length;
 
 			if(MainWindow.AllDevices.PanelType != ModelHardware.PANEL_SIMPO) {
 				#region Loops consumption (normal and fire mode)
