@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
@@ -318,7 +319,8 @@ namespace LoopCalc
             {
                 if (ObjViewModelLoopCalc.displayLoopLenInput.Length == 0)
                 {
-                    ObjViewModelLoopCalc.displayLoopLenInput[AllDevices.LoopChoosenOut] = ZERO_INT_FORMAT;
+                    // An empty array gets back its eight loop slots, each set to zero.
+                    ObjViewModelLoopCalc.displayLoopLenInput = Enumerable.Repeat(ZERO_INT_FORMAT, 8).ToArray();
                 }
                     return ObjViewModelLoopCalc.displayLoopLenInput;
             }

@@ -225,9 +225,8 @@ namespace LoopCalc
 					}
 
 					
-					// Set on every step rather than before dt.Start(), so it is false until the
-					// first tick. A click within that first millisecond could start a second
-					// animation.
+					// Already set before dt.Start(), so arrow and wheel input is blocked from the
+					// start; set again on every step.
 					loopsTimerTicking = true;
 					
 					ScrollViewerLoops.ScrollToHorizontalOffset(counter);
@@ -236,6 +235,7 @@ namespace LoopCalc
 
 			dt.Interval = new TimeSpan(0, 0, 0, 0, 1);
 			dt.Tick += eh;
+			loopsTimerTicking = true;
 			dt.Start();
 		}
 		private void LeftArrow_MouseDown(object sender, MouseButtonEventArgs e)
@@ -855,9 +855,8 @@ namespace LoopCalc
 		private string[] EmptyToZero(string[] arr, int length0)
 		{
 			int commonLength = Math.Min(arr.Length, length0);
-			int lengthDiff = Math.Abs(length0 - arr.Length);
 
-			string[] outArr = new string[Math.Max(arr.Length, length0)];
+			string[] outArr = new string[length0];
 
 			for (int i = 0; i < commonLength; i++)
 			{
@@ -873,11 +872,10 @@ namespace LoopCalc
 				}
 			}
 
-			// Pads the slots beyond the input with "0". When arr is longer than length0,
-			// lengthDiff is counted from arr.Length, so the loop starts past the end of outArr and
-			// never runs. In that case the elements from length0 onward stay null. Example: arr of
-			// 3, length0 5 gives [a, b, c, "0", "0"].
-			for (int i = arr.Length; i < arr.Length + lengthDiff; i++)
+			// Pads the slots beyond the input with "0". When arr is longer than length0, only its
+			// first length0 elements are copied and nothing is padded. Example: arr of 3, length0
+			// 5 gives [a, b, c, "0", "0"].
+			for (int i = commonLength; i < length0; i++)
 			{
 				outArr[i] = "0";
 			}
@@ -892,8 +890,7 @@ namespace LoopCalc
 			for (int dims = 0; dims < arr.Length; dims++)														// go through arr dimensions, jagg array supported
 			{
 				int commonLength = Math.Min(arr[dims].Length, length0);
-				int lengthDiff = Math.Abs(length0 - arr[dims].Length);
-				outArr[dims] = new string[Math.Max(arr[dims].Length, length0)];
+				outArr[dims] = new string[length0];
 
 				for (int i = 0; i < commonLength; i++)
 				{
@@ -907,10 +904,10 @@ namespace LoopCalc
 					}
 				}
 
-				// The same padding, applied per row. A row longer than length0 keeps nulls after
-				// index length0. Rows beyond the 8 slots of outArr would throw IndexOutOfRange, so
-				// arr must have at most 8 rows.
-				for (int i = arr[dims].Length; i < arr[dims].Length + lengthDiff; i++)
+				// The same padding, applied per row. A row longer than length0 is cut to length0.
+				// Rows beyond the 8 slots of outArr would throw IndexOutOfRange, so arr must have
+				// at most 8 rows.
+				for (int i = commonLength; i < length0; i++)
 				{
 					outArr[dims][i] = "0";
 				}

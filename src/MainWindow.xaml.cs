@@ -416,12 +416,13 @@ namespace LoopCalc
 
             DisplayPanelMinBatteryCapacity = ObjViewModelBattery._displayPanelMinBatteryCapacity;
             // CalcResultBatt sets the colours by range. Below 0, both capacities turn green. From
-            // 0 to 3, only the panel capacity is marked as an error. From 4 to 7, only the
-            // extension capacity is marked. At 8 or above, neither brush changes.
+            // 0 to 3, only the panel capacity is marked as an error. From 4 to 7, the extension
+            // capacity is marked and the panel capacity turns green, as no panel loop is in fault.
+            // At 8 or above, neither brush changes.
             if (ModelHardware.CalcResultBatt < 0) // enough
             {
-                // The brushes are only ever reassigned, never reset to black, so each branch
-                // leaves the other brush as an earlier call set it.
+                // The brushes are only ever reassigned, never reset to black. The 0 to 3 branch
+                // leaves the extension brush as an earlier call set it.
                 _colorFrgBattCapPan = colorFrgResult;
                 _colorFrgBattCapExt = colorFrgResult;
             }
@@ -431,6 +432,7 @@ namespace LoopCalc
             }
             else if (ModelHardware.CalcResultBatt < 8) // ext + any loop fault
             {
+                _colorFrgBattCapPan = colorFrgResult;
                 _colorFrgBattCapExt = colorFrgError;
             }
             // The brushes are pushed through the bound properties only after the branch above, so

@@ -41,16 +41,16 @@ namespace LoopCalc.Converters
 
             // set item that will be returned from multibinding
             string item = string.Empty;
-            // Only the array in values[1] bounds colID. The text itself is read from a later
-            // binding value.
-            if (colID < itemStrArray.Length)
+            // The text is read from binding value colID + 1, so colID is bounded by the number of
+            // binding values.
+            if (colID + 1 < values.Length)
             {
                 // Each column's texts come as a separate binding value starting at values[1]. For
                 // example, colID 2 with parameter "5" reads values[3][5].
                 item = ((string[])values[colID + 1])[rowID];
             }
 
-            // Stays empty when colID is at or beyond the length of values[1].
+            // Stays empty when no binding value holds the texts of column colID.
             return item;  // This is one text of the corresponding selected case study
         }
         #endregion
