@@ -294,7 +294,7 @@ namespace LoopCalc.Views {
       else if(inpIndx == 11) {
         // Change color
         if((sender as TextBox).Background != MainWindow.colorBkgActTxtb)
-          numberBox.BackgroundColorNud = MainWindow.colorBkgOnFocus;
+          numberBox.BackgroundColorNud = MainWindow.colorBkgPassTxtb;
         // Empty input -> set to previous value
         if((sender as TextBox).Text.Length == 0)
           (sender as TextBox).Text = parentWindow.TabsTextPrev[7];

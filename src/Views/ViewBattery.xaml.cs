@@ -246,7 +246,7 @@ namespace LoopCalc.Views
             {
                 if ((sender as TextBox).Background != MainWindow.colorBkgActTxtb)
                 {
-                    numberBox.BackgroundColorNud = MainWindow.colorBkgOnFocus;
+                    numberBox.BackgroundColorNud = MainWindow.colorBkgPassTxtb;
                 }
 
                 if ((sender as TextBox).Text.Length == 0)
