@@ -910,11 +910,9 @@ namespace LoopCalc.Views
                         }
                         else if (sDouble < 0.05)
                         {
-                            // In this branch the flag is indexed by LoopChoosen, not loopNr.
-                            // GotFocus sets both to the same value, so they match only while that
-                            // assignment holds. The border is left unchanged here.
-                            MainWindow.ObjViewModelLoopCalc._displayTooltips_Below[MainWindow.AllDevices.LoopChoosen][0] = true;
-                            MainWindow.ObjViewModelLoopCalc._displayTooltips_Above[MainWindow.AllDevices.LoopChoosen][0] = false;
+                            MainWindow.ObjViewModelLoopCalc._displayTooltips_Below[loopNr][0] = true;
+                            MainWindow.ObjViewModelLoopCalc._displayTooltips_Above[loopNr][0] = false;
+                            MainWindow.ObjViewModelLoopCalc._displayTextboxBorder[loopNr] = 2;
                         }
                         else
                         {
@@ -1097,7 +1095,8 @@ namespace LoopCalc.Views
 
                 // Lengths above MAX_LOOPLEN_VALUE are clamped to that maximum. The cast to int
                 // below truncates any fraction left over.
-                if (dVal > ModelHardware.MAX_LOOPLEN_VALUE)
+                bool overMax = dVal > ModelHardware.MAX_LOOPLEN_VALUE;
+                if (overMax)
                 {
                     (sender as TextBox).Text = ModelHardware.MAX_LOOPLEN_VALUE.ToString();
                     dVal = double.Parse((sender as TextBox).Text);
@@ -1131,15 +1130,15 @@ namespace LoopCalc.Views
 
                 // The length flag is recomputed after Calculate, because that call can set
                 // CrossSecD1 to zero, which marks the entry as too short even when the length
-                // itself is in range. This replaces the over-maximum flag set just above, so a
-                // clamped length ends up with no tooltip unless it is also under the minimum.
-                if (MainWindow.AllDevices.LoopLenInput[loopNrOut] < ModelHardware.Min_LoopLen_Value[MainWindow.AllDevices.LoopChoosenOut] || MainWindow.AllDevices.CrossSecD1[loopNrOut] == 0)
+                // itself is in range. A clamped length keeps the over-maximum flag set above
+                // unless it is also under the minimum.
+                if (MainWindow.AllDevices.LoopLenInput[loopNrOut] < ModelHardware.Min_LoopLen_Value[loopNrOut] || MainWindow.AllDevices.CrossSecD1[loopNrOut] == 0)
                 {
                     MainWindow.ObjViewModelLoopCalc._displayTooltips_Below[loopNr][2] = true;
                     MainWindow.ObjViewModelLoopCalc._displayTooltips_Above[loopNr][2] = false;
                     MainWindow.ObjViewModelLoopCalc._displayTextboxBorder[loopNr] = 2;
                 }
-                else
+                else if (!overMax)
                 {
                     MainWindow.ObjViewModelLoopCalc._displayTooltips_Below[loopNr][2] = false;
                     MainWindow.ObjViewModelLoopCalc._displayTooltips_Above[loopNr][2] = false;

@@ -42,12 +42,12 @@ namespace LoopCalc.Views
                     parentWindow = mainWindow;
 
                     // predisplay tooltip
-                    if (AllDevices.CrossSecInput[AllDevices.LoopChoosen] > 2.5)
+                    if (AllDevices.CrossSecInput[AllDevices.LoopChoosenOut] > 2.5)
                     {
                         ObjViewModelLoopCalc._displayTooltips_Below[AllDevices.LoopChoosen][0] = false;
                         ObjViewModelLoopCalc._displayTooltips_Above[AllDevices.LoopChoosen][0] = true;
                     }
-                    else if (AllDevices.CrossSecInput[AllDevices.LoopChoosen] < 0.05)
+                    else if (AllDevices.CrossSecInput[AllDevices.LoopChoosenOut] < 0.05)
                     {
                         ObjViewModelLoopCalc._displayTooltips_Below[AllDevices.LoopChoosen][0] = true;
                         ObjViewModelLoopCalc._displayTooltips_Above[AllDevices.LoopChoosen][0] = false;
@@ -60,12 +60,12 @@ namespace LoopCalc.Views
                     parentWindow.DisplayTooltips_Below = ObjViewModelLoopCalc._displayTooltips_Below;
                     parentWindow.DisplayTooltips_Above = ObjViewModelLoopCalc._displayTooltips_Above;
 
-                    if (AllDevices.RcInput[AllDevices.LoopChoosen] > 850)
+                    if (AllDevices.RcInput[AllDevices.LoopChoosenOut] > 850)
                     {
                         ObjViewModelLoopCalc._displayTooltips_Below[AllDevices.LoopChoosen][1] = false;
                         ObjViewModelLoopCalc._displayTooltips_Above[AllDevices.LoopChoosen][1] = true;
                     }
-                    else if (AllDevices.RcInput[AllDevices.LoopChoosen] < 13)
+                    else if (AllDevices.RcInput[AllDevices.LoopChoosenOut] < 13)
                     {
                         ObjViewModelLoopCalc._displayTooltips_Below[AllDevices.LoopChoosen][1] = true;
                         ObjViewModelLoopCalc._displayTooltips_Above[AllDevices.LoopChoosen][1] = false;
