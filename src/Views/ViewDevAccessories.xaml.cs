@@ -76,10 +76,11 @@ namespace LoopCalc.Views
         private void TextBox_PreviewKeyDown(object sender, KeyEventArgs e)
         {
             // A field holding only zero is cleared on the first typed key, so typing replaces the
-            // zero instead of appending to it; Tab and Shift keep it so focus can move away.
+            // zero instead of appending to it; Tab, Shift and the left and right arrows keep it, as
+            // KeyUp skips them, so focus or the caret can move away.
             if ((sender as TextBox).Text == MainWindow.ZERO_INT_FORMAT)
             {
-                if ((e.Key != Key.Tab) && (e.Key != Key.LeftShift) && (e.Key != Key.RightShift))
+                if ((e.Key != Key.Tab) && (e.Key != Key.LeftShift) && (e.Key != Key.RightShift) && (e.Key != Key.Left) && (e.Key != Key.Right))
                 {
                     (sender as TextBox).Clear();
                 }
@@ -151,11 +152,12 @@ namespace LoopCalc.Views
             {
                 // The 250 limit is checked against detectors, modules, accessories and sounders after this
                 // field's old count was removed, so only the new entry pushes the loop over; e.g.
-                // with 240 other devices and an entry of 30, the field is cut back.
+                // with 240 other devices and an entry of 30, the field is cut back. Index 1 is
+                // exempt, as it is left out of the accessory and loop totals below.
                 if (((int)cr + MainWindow.AllDevices.CountDetectors[MainWindow.AllDevices.LoopChoosen] +
                         MainWindow.AllDevices.CountModules[MainWindow.AllDevices.LoopChoosen] +
                             MainWindow.AllDevices.CountAccessories[MainWindow.AllDevices.LoopChoosen] +
-                            MainWindow.AllDevices.CountSounders[MainWindow.AllDevices.LoopChoosen]) > 250)
+                            MainWindow.AllDevices.CountSounders[MainWindow.AllDevices.LoopChoosen]) > 250 && arrIndx != 1)
                 {
                     (sender as TextBox).Text = (250 -
                         (MainWindow.AllDevices.CountAllDevices[MainWindow.AllDevices.LoopChoosen] -

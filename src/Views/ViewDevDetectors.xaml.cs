@@ -76,9 +76,9 @@ namespace LoopCalc.Views
         private void TextBox_PreviewKeyDown(object sender, KeyEventArgs e)
         {
             // A box showing only zero is cleared on the first real keystroke so the digit replaces
-            // the zero instead of being appended. Tab and Shift are excluded so moving focus keeps
-            // the zero.
-            if ((sender as TextBox).Text == MainWindow.ZERO_INT_FORMAT && e.Key != Key.Tab && e.Key != Key.LeftShift && e.Key != Key.RightShift)
+            // the zero instead of being appended. Tab, Shift and the left and right arrows are
+            // excluded, as KeyUp skips them, so moving focus or the caret keeps the zero.
+            if ((sender as TextBox).Text == MainWindow.ZERO_INT_FORMAT && e.Key != Key.Tab && e.Key != Key.LeftShift && e.Key != Key.RightShift && e.Key != Key.Left && e.Key != Key.Right)
             {
                 (sender as TextBox).Clear();
             }

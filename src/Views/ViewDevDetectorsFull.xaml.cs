@@ -82,6 +82,10 @@ namespace LoopCalc.Views
         {
             sValue = "";
 
+            // Caret, Tab and Shift keys change no value and KeyUp skips them, so nothing is taken
+            // out of the loop total for them and a box showing zero keeps its zero.
+            if (e.Key == Key.Left || e.Key == Key.Right || e.Key == Key.Tab || e.Key == Key.LeftShift || e.Key == Key.RightShift) return;
+
             // 1.0.4 [47] - Reset a current value
             if (((TextBox)sender).Text == MainWindow.ZERO_INT_FORMAT) ((TextBox)sender).Clear();
 
@@ -103,12 +107,12 @@ namespace LoopCalc.Views
             {
                 // KeyDown runs before the key reaches the text, so the value the box would hold is
                 // built by hand: the typed character is inserted at the caret, or replaces the
-                // whole selection when one exists.
+                // selected part of the text when a selection exists.
                 sValue = ((TextBox)sender).Text.Insert(((TextBox)sender).CaretIndex, chFromDown);
             }
             else
             {
-                sValue = chFromDown;
+                sValue = ((TextBox)sender).Text.Remove(((TextBox)sender).SelectionStart, ((TextBox)sender).SelectionLength).Insert(((TextBox)sender).SelectionStart, chFromDown);
             }
 
             // Set value to ZERO at least and perform further validation
@@ -119,6 +123,8 @@ namespace LoopCalc.Views
             else if (!MainWindow.ValidateValues(loopNr, sInpIndx, sArrayIndx, sValue) || MainWindow.TooManySeparators(sValue, 0))
             {
                 ((TextBox)sender).Text = parentWindow.TabsTextPrev[0];
+                // KeyUp writes sValue into the box, so it gets the restored text, not the rejected one.
+                sValue = ((TextBox)sender).Text;
                 MainWindow.ObjViewModelLoopCalc.displayDetectorCounter[loopNr][arrIndx] = ((TextBox)sender).Text;
                 parentWindow.DisplayDetectorCounter = MainWindow.ObjViewModelLoopCalc.displayDetectorCounter;
                 ((TextBox)sender).CaretIndex = ((TextBox)sender).Text.Length;
@@ -169,7 +175,9 @@ namespace LoopCalc.Views
                 ((TextBox)sender).Text = MainWindow.ZERO_INT_FORMAT;
                 sValue = ((TextBox)sender).Text;
             }
-            else if (sValue == null || sValue == "" || sValue == " ") {
+            // With no value from KeyDown (Ctrl, Delete, Back, a paste) the box text is taken only
+            // when it is a number; other text falls through to the restore below.
+            else if ((sValue == null || sValue == "" || sValue == " ") && ModelHardware.IsValidDouble(((TextBox)sender).Text)) {
                 sValue = ((TextBox)sender).Text;
             }
             else if (ModelHardware.IsValidDouble(sValue))
