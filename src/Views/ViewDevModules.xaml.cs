@@ -437,8 +437,8 @@ namespace LoopCalc.Views
                             - MainWindow.AllDevices.CounterWEA[MainWindow.AllDevices.LoopChoosen, arrIndx - 18])).ToString();
 
                         countValue = double.Parse((sender as TextBox).Text.Replace(MainWindow.OTHER_DECIMAL_SEPARATOR_STR, MainWindow.OS_DECIMAL_SEPARATOR_STR));
-                        MainWindow.AllDevices.CounterModules[MainWindow.AllDevices.LoopChoosen, arrIndx] = (int)countValue * (1 +
-                            MainWindow.AllDevices.CounterDevPerWEA[MainWindow.AllDevices.LoopChoosen, arrIndx - 18]);
+                        MainWindow.AllDevices.CounterModules[MainWindow.AllDevices.LoopChoosen, arrIndx] = (int)countValue +
+                            MainWindow.AllDevices.CounterDevPerWEA[MainWindow.AllDevices.LoopChoosen, arrIndx - 18];
                         MainWindow.AllDevices.CountModules[MainWindow.AllDevices.LoopChoosen] = MainWindow.SumarizeDevices(MainWindow.AllDevices.CounterModules, MainWindow.AllDevices.LoopChoosen);
 
                         MainWindow.AllDevices.CounterWEA[MainWindow.AllDevices.LoopChoosen, arrIndx - 18] = (int)countValue;

@@ -156,7 +156,9 @@ namespace LoopCalc.Views {
             {
                 (sender as TextBox).Clear();
             }
-            if (e.Key == Key.LeftCtrl || e.Key == Key.RightCtrl)
+            // Ctrl alone, the caret keys and Shift change no text, and KeyUp skips them without
+            // rebuilding the totals, so none of them may take this cell out of the totals here.
+            if (e.Key == Key.LeftCtrl || e.Key == Key.RightCtrl || e.Key == Key.Left || e.Key == Key.Right || e.Key == Key.LeftShift || e.Key == Key.RightShift)
             {
                 return;
             }
@@ -425,7 +427,7 @@ namespace LoopCalc.Views {
                 }
                 else
                 {
-                    (sender as TextBox).Text = parentWindow.TabsTextPrev[1];
+                    (sender as TextBox).Text = parentWindow.TabsTextPrev[inpIndx == 2 ? 2 : 1];
                     sValue = (sender as TextBox).Text;
                 }
             }
@@ -454,14 +456,14 @@ namespace LoopCalc.Views {
                     MainWindow.AllDevices.CounterModules[loopNr, arrIndx] = MainWindow.AllDevices.CounterModules[loopNr, arrIndx] + MainWindow.AllDevices.CounterDevPerWEA[loopNr, arrIndx - 18];
                     MainWindow.AllDevices.CountModules[loopNr] = MainWindow.SumarizeDevices(MainWindow.AllDevices.CounterModules, loopNr);
                     // If the total across all loops still goes over MaxWEA, the box is forced down
-                    // to what is left. The cell is then rebuilt as units × (1 + devices per unit),
+                    // to what is left. The cell is then rebuilt as units plus devices per unit,
                     // and both totals are summed again.
                     if (MainWindow.AllDevices.CountAllWEA > MainWindow.AllDevices.MaxWEA)
                     {
                         MainWindow.ObjViewModelLoopCalc._explicitWEATooltipVisibility = true;
                         (sender as TextBox).Text = (MainWindow.AllDevices.MaxWEA - (MainWindow.AllDevices.CountAllWEA - MainWindow.AllDevices.CounterWEA[loopNr, arrIndx - 18])).ToString();
                         value = double.Parse((sender as TextBox).Text.Replace(MainWindow.OTHER_DECIMAL_SEPARATOR_STR, MainWindow.OS_DECIMAL_SEPARATOR_STR));
-                        MainWindow.AllDevices.CounterModules[loopNr, arrIndx] = (int)value * (1 + MainWindow.AllDevices.CounterDevPerWEA[loopNr, arrIndx - 18]);
+                        MainWindow.AllDevices.CounterModules[loopNr, arrIndx] = (int)value + MainWindow.AllDevices.CounterDevPerWEA[loopNr, arrIndx - 18];
                         MainWindow.AllDevices.CountModules[loopNr] = MainWindow.SumarizeDevices(MainWindow.AllDevices.CounterModules, loopNr);
                         MainWindow.AllDevices.CounterWEA[loopNr, arrIndx - 18] = (int)value;
                         MainWindow.AllDevices.CountAllWEA = MainWindow.SumarizeDevices_AllLoops(MainWindow.AllDevices.CounterWEA);

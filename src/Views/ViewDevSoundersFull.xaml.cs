@@ -161,8 +161,10 @@ namespace LoopCalc.Views
                 (sender as TextBox).Clear();
             }
 
-            // Ctrl alone is ignored so that copy and paste shortcuts do not trigger validation.
-            if(e.Key == Key.LeftCtrl || e.Key == Key.RightCtrl)
+            // Ctrl alone is ignored so that copy and paste shortcuts do not trigger validation. The
+            // caret keys and Shift change no text and KeyUp skips them without rebuilding the
+            // totals, so they must not take this row out of the totals or set the tone type here.
+            if(e.Key == Key.LeftCtrl || e.Key == Key.RightCtrl || e.Key == Key.Left || e.Key == Key.Right || e.Key == Key.LeftShift || e.Key == Key.RightShift)
             {
                 return;
             }
@@ -213,7 +215,7 @@ namespace LoopCalc.Views
                 {
                     if(!ModelHardware.IsValidInt(sValue) || MainWindow.TooManySeparators(sValue.ToString(), 0))
                     {
-                        (sender as TextBox).Text = parentWindow.TabsTextPrev[6];
+                        (sender as TextBox).Text = parentWindow.TabsTextPrev[3];
 
                         if((sender as TextBox).Text == 27.ToString())
                         {
