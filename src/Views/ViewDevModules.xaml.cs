@@ -153,8 +153,9 @@ namespace LoopCalc.Views
 
         private void TextBox_PreviewKeyDown(object sender, KeyEventArgs e)
         {
-            // Vymaž nulu, je-li jediným obsahem Tb a nejde-li o klávesu Tab nebo Shift
-            if ((sender as TextBox).Text == MainWindow.ZERO_INT_FORMAT && e.Key != Key.Tab && e.Key != Key.LeftShift && e.Key != Key.RightShift)
+            // The zero is cleared when it is the box's only text, except for Tab, Shift and the
+            // left and right arrows, which KeyUp skips.
+            if ((sender as TextBox).Text == MainWindow.ZERO_INT_FORMAT && e.Key != Key.Tab && e.Key != Key.LeftShift && e.Key != Key.RightShift && e.Key != Key.Left && e.Key != Key.Right)
                 (sender as TextBox).Clear();
 
             // Marks that the key went down in this box. CalcModules refuses a KeyUp that arrives

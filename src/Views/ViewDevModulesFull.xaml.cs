@@ -151,8 +151,8 @@ namespace LoopCalc.Views {
         {
             sValue = "";
             // A box that shows only the zero text is cleared, so a typed digit replaces the zero
-            // instead of being appended to it.
-            if ((sender as TextBox).Text == MainWindow.ZERO_INT_FORMAT)
+            // instead of being appended to it; the caret keys and Shift, which KeyUp skips, keep it.
+            if ((sender as TextBox).Text == MainWindow.ZERO_INT_FORMAT && e.Key != Key.Left && e.Key != Key.Right && e.Key != Key.LeftShift && e.Key != Key.RightShift)
             {
                 (sender as TextBox).Clear();
             }
@@ -171,14 +171,14 @@ namespace LoopCalc.Views {
             }
             chFromDown = MainWindow.GetCharFromKey(e.Key);
             // With no selection the character goes in at the caret. With a selection the typed
-            // character alone becomes the whole candidate value.
+            // character replaces the selected part of the text.
             if ((sender as TextBox).SelectionLength == 0)
             {
                 sValue = (sender as TextBox).Text.Insert((sender as TextBox).CaretIndex, chFromDown);
             }
             else
             {
-                sValue = chFromDown;
+                sValue = (sender as TextBox).Text.Remove((sender as TextBox).SelectionStart, (sender as TextBox).SelectionLength).Insert((sender as TextBox).SelectionStart, chFromDown);
             }
             // An empty or single-space candidate, such as one produced by a control key, counts as
             // zero rather than being validated.
@@ -215,6 +215,8 @@ namespace LoopCalc.Views {
                     (sender as TextBox).CaretIndex = (sender as TextBox).Text.Length;
                     (sender as TextBox).ScrollToEnd();
                     parentWindow.DisplayModuleCounter = MainWindow.ObjViewModelLoopCalc.displayModuleCounter;
+                    // KeyUp writes sValue into the box, so it gets the restored text, not the rejected one.
+                    sValue = (sender as TextBox).Text;
                     return;
                 }
             }
@@ -411,7 +413,9 @@ namespace LoopCalc.Views {
             }
             else
             {
-                if (sValue == null || sValue == "" || sValue == " ")
+                // With no value from KeyDown (Ctrl, a paste) the box text is taken only when it is
+                // a number; other text falls through to the restore below.
+                if ((sValue == null || sValue == "" || sValue == " ") && ModelHardware.IsValidDouble((sender as TextBox).Text))
                 {
                     sValue = (sender as TextBox).Text;
                 }

@@ -177,12 +177,14 @@ namespace LoopCalc.Views
         private void TextBox_PreviewKeyDown(object sender,KeyEventArgs e)
         {
             // A box showing the zero placeholder is cleared on the first real key, so typing
-            // replaces the zero instead of appending to it. Tab and Shift are excluded so moving
-            // through the fields does not wipe them.
+            // replaces the zero instead of appending to it. Tab, Shift and the left and right
+            // arrows are excluded so moving through the fields does not wipe them.
             if ((sender as TextBox).Text == MainWindow.ZERO_INT_FORMAT
                 && e.Key != Key.Tab
                 && e.Key != Key.LeftShift
-                && e.Key != Key.RightShift)
+                && e.Key != Key.RightShift
+                && e.Key != Key.Left
+                && e.Key != Key.Right)
             {
                 (sender as TextBox).Clear();
             }

@@ -155,8 +155,8 @@ namespace LoopCalc.Views
             sValue = "";
 
             // A box showing only zero is cleared so that typing a digit replaces the zero instead
-            // of appending to it.
-            if((sender as TextBox).Text == MainWindow.ZERO_INT_FORMAT)
+            // of appending to it; the caret keys and Shift, which KeyUp skips, keep it.
+            if((sender as TextBox).Text == MainWindow.ZERO_INT_FORMAT && e.Key != Key.Left && e.Key != Key.Right && e.Key != Key.LeftShift && e.Key != Key.RightShift)
             {
                 (sender as TextBox).Clear();
             }
@@ -178,15 +178,15 @@ namespace LoopCalc.Views
 
             chFromDown = MainWindow.GetCharFromKey(e.Key);
 
-            // With a selection the typed character replaces the whole text; otherwise it is
-            // inserted at the caret.
+            // With a selection the typed character replaces the selected part of the text;
+            // otherwise it is inserted at the caret.
             if((sender as TextBox).SelectionLength == 0)
             {
                 sValue = (sender as TextBox).Text.Insert((sender as TextBox).CaretIndex, chFromDown);
             }
             else
             {
-                sValue = chFromDown;
+                sValue = (sender as TextBox).Text.Remove((sender as TextBox).SelectionStart, (sender as TextBox).SelectionLength).Insert((sender as TextBox).SelectionStart, chFromDown);
             }
 
             // An empty or space-only result stands for zero.
@@ -208,6 +208,8 @@ namespace LoopCalc.Views
 
                         MainWindow.ObjViewModelLoopCalc.displaySounderCounter[loopNr][MainWindow.SounderDisplayIndx(arrIndx)] = (sender as TextBox).Text;
                         parentWindow.DisplaySounderCounter = MainWindow.ObjViewModelLoopCalc.displaySounderCounter;
+                        // KeyUp writes sValue into the box, so it gets the restored text, not the rejected one.
+                        sValue = (sender as TextBox).Text;
                         return;
                     }
                 }
@@ -234,6 +236,7 @@ namespace LoopCalc.Views
 
                         parentWindow.BackgroundColorTT = MainWindow.ObjViewModelLoopCalc.backgroundColorTT;
                         parentWindow.FontWeightTT = MainWindow.ObjViewModelLoopCalc.fontWeightTT;
+                        sValue = (sender as TextBox).Text;
                         return;
                     }
                 }
@@ -322,7 +325,9 @@ namespace LoopCalc.Views
                 (sender as TextBox).Text = MainWindow.ZERO_INT_FORMAT;
                 sValue = (sender as TextBox).Text;
             }
-            else if(sValue == null || sValue == "" || sValue == " ")
+            // With no value from KeyDown (Ctrl, a paste) the box text is taken only when it is a
+            // number; other text falls through to the restore below.
+            else if((sValue == null || sValue == "" || sValue == " ") && ModelHardware.IsValidDouble((sender as TextBox).Text))
             {
                 sValue = (sender as TextBox).Text;
             }
