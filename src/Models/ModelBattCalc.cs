@@ -11,7 +11,7 @@ namespace LoopCalc.Models
 		}
 		private const double CONSUM_Extender = 0.061;
 		private const double CONSUM_RedundantNetwork = 0.047;
-		private const double CONSUM_RelаyOutputs = 0.0315;
+		private const double CONSUM_RelayOutputs = 0.0315;
 		private const double CONSUM_IiAllOutputs = 0.076;
 		private const double CONSUM_IiZoneLED = 0.0005;
 		private const double CONSUM_PS72 = 0.030;
@@ -544,13 +544,13 @@ namespace LoopCalc.Models
 			#region Outputs (Panel)
 			PanelOutsNormalCurrent = outPan_24V_OnDuty * Pan_C1;
 			if(Relays_OnDuty > 0) {
-				PanelOutsNormalCurrent += (CONSUM_LED + (Relays_OnDuty * CONSUM_RelаyOutputs));
+				PanelOutsNormalCurrent += (CONSUM_LED + (Relays_OnDuty * CONSUM_RelayOutputs));
 			}
 			// Fire mode sums the four panel output currents before scaling. The standby value
 			// includes only the 24 V duty output.
 			PanelOutsFireCurrent = (outPan_FireR_OnFire + outPan_FireP_OnFire + outPan_SND_OnFire + outPan_24V_OnFire) * Pan_C1;
 			if(Relays_OnFire > 0) {
-				PanelOutsFireCurrent += (CONSUM_LED + (Relays_OnFire * CONSUM_RelаyOutputs) );
+				PanelOutsFireCurrent += (CONSUM_LED + (Relays_OnFire * CONSUM_RelayOutputs) );
 			}
 			#endregion
 
