@@ -1910,9 +1910,9 @@ namespace LoopCalc.Models
         /// </summary>
         private void CreateDocument(string fileName, string panelName, bool bosec)
         {
-            XSSFWorkbook hssfworkbook = new XSSFWorkbook();
+            XSSFWorkbook workbook = new XSSFWorkbook();
 
-            NPOI.POIXMLProperties xmlProps = hssfworkbook.GetProperties();
+            NPOI.POIXMLProperties xmlProps = workbook.GetProperties();
             NPOI.CoreProperties coreProps = xmlProps.CoreProperties;
 
             // The author property of the file is taken from the company name in the entry
@@ -1921,12 +1921,12 @@ namespace LoopCalc.Models
             coreProps.Title = ((ResourceDictionary)Application.Current.Resources)["pdf_InfoTitle"].ToString();
             coreProps.Subject = ((ResourceDictionary)Application.Current.Resources)["pdf_InfoSubject"].ToString();
 
-            Dictionary<string, ICellStyle> styles = CreateStyles(hssfworkbook);
+            Dictionary<string, ICellStyle> styles = CreateStyles(workbook);
 
             // The sheet is named after the file name without its extension, made a valid sheet
             // name (at most 31 characters, no [ ] : * ? / \); the whole name is written in the
             // project-name cell.
-            ISheet sheet = hssfworkbook.CreateSheet(WorkbookUtil.CreateSafeSheetName(Path.GetFileNameWithoutExtension(fileName)));
+            ISheet sheet = workbook.CreateSheet(WorkbookUtil.CreateSafeSheetName(Path.GetFileNameWithoutExtension(fileName)));
             // Column A is kept narrow as a left margin; every table starts at column B. 768 / 256
             // gives a width of about three characters.
             sheet.SetColumnWidth(0, 768);
@@ -2032,7 +2032,7 @@ namespace LoopCalc.Models
 
             // File.Create overwrites an existing file. The stream is closed even if Write fails.
             using (FileStream fileStream = File.Create(fileName))
-                hssfworkbook.Write(fileStream, false);
+                workbook.Write(fileStream, false);
         }
 
         /// <summary>
