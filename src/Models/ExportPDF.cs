@@ -465,8 +465,8 @@ namespace LoopCalc.Models
             else if (MainWindow.AllDevices.PanelType == 2)
                 lim = 2;
 
-            bool redD1 = false;
-            bool redD2 = false;
+            bool redPanel = false;
+            bool redExtender = false;
                 
             for (var i = 1; i <= lim; i++)
             {
@@ -607,9 +607,9 @@ namespace LoopCalc.Models
                     // Failures on loops 1-4 mark the panel total, and failures on loops 5-8 mark
                     // the extender total. Both flags also color the grand total consumption.
                     if (i <= 4)
-                        redD1 = true;
+                        redPanel = true;
                     else if (i > 4 && i <= 8)
-                        redD2 = true;
+                        redExtender = true;
                 }
             }
 
@@ -643,7 +643,7 @@ namespace LoopCalc.Models
             row.Cells[2].Format.Alignment = ParagraphAlignment.Center;
             row.Cells[2].Borders.Left.Visible = false;
             // Red only when one of loops 1-4 failed.
-            if (redD1)
+            if (redPanel)
             {
                 row.Cells[2].Format.Font.Color = Colors.Red;
             }
@@ -696,7 +696,7 @@ namespace LoopCalc.Models
                 row.Cells[2].Format.Font.Bold = true;
                 row.Cells[2].Format.Alignment = ParagraphAlignment.Center;
                 // Red only when one of loops 5-8 failed.
-                if (redD2)
+                if (redExtender)
                 {
                     row.Cells[2].Format.Font.Color = Colors.Red;
                 }
@@ -890,14 +890,14 @@ namespace LoopCalc.Models
 
             // Device configuration
             int[] types = new int[80];
-            int totalConnDev = 0;
-            int click = 0;
+            int totalLength = 0;
+            int typeIndex = 0;
             double consumSum = 0;
             int devicesInLoopSum = 0;
             for (int i = 1; i <= lim; i++)
             {
                 // Reset per loop, so each loop fills the same 80 slots from slot 0.
-                click = 0;
+                typeIndex = 0;
 
                 // A loop gets a configuration block only if it has devices or a nonzero accessory
                 // column 1. Loops that are skipped add nothing to types or to the three sums.
@@ -1010,13 +1010,13 @@ namespace LoopCalc.Models
 
                 // In loop-length input mode the length entered by the user is shown and summed. In
                 // the other modes the computed length for the chosen class is used. A zero or
-                // missing length prints "0" and adds nothing to totalConnDev.
+                // missing length prints "0" and adds nothing to totalLength.
                 if (MainWindow.ObjViewModelLoopCalc!._displayInputNr == "2")
                 {
                     if (MainWindow.AllDevices.LoopLenInput[i - 1] > 0)
                     {
                         row.Cells[5].AddParagraph(MainWindow.AllDevices.LoopLenInput[i - 1].ToString());
-                        totalConnDev += MainWindow.AllDevices.LoopLenInput[i - 1];
+                        totalLength += MainWindow.AllDevices.LoopLenInput[i - 1];
                     }
                     else
                         row.Cells[5].AddParagraph("0");
@@ -1025,12 +1025,12 @@ namespace LoopCalc.Models
                 else if (MainWindow.ObjViewModelLoopCalc!._displayClassNr == "0" && MainWindow.AllDevices.LoopLenD1[i - 1] > 0)
                 {
                     row.Cells[5].AddParagraph(MainWindow.AllDevices.LoopLenD1[i - 1].ToString());
-                    totalConnDev += MainWindow.AllDevices.LoopLenD1[i - 1];
+                    totalLength += MainWindow.AllDevices.LoopLenD1[i - 1];
                 }
                 else if (MainWindow.ObjViewModelLoopCalc!._displayClassNr == "1" && MainWindow.AllDevices.LoopLenD2[i - 1] > 0)
                 {
                     row.Cells[5].AddParagraph(MainWindow.AllDevices.LoopLenD2[i - 1].ToString());
-                    totalConnDev += MainWindow.AllDevices.LoopLenD2[i - 1];
+                    totalLength += MainWindow.AllDevices.LoopLenD2[i - 1];
                 }
                 else
                 {
@@ -1044,7 +1044,7 @@ namespace LoopCalc.Models
                     // gets its own slot even when its count is zero. Skipping the increment on
                     // zero counts would shift every later slot, and the final tally would print
                     // totals under the wrong device names.
-                    types[click++] += MainWindow.AllDevices.CounterDetectors[i - 1, n];
+                    types[typeIndex++] += MainWindow.AllDevices.CounterDetectors[i - 1, n];
 
                     if (MainWindow.AllDevices.CounterDetectors[i - 1, n] == 0)
                         continue;
@@ -1086,11 +1086,11 @@ namespace LoopCalc.Models
                 {
                     if (n == 18 || n == 19)
                     {
-                        types[click++] += MainWindow.AllDevices.CounterWEA[i - 1, n - 18];
+                        types[typeIndex++] += MainWindow.AllDevices.CounterWEA[i - 1, n - 18];
                     }
                     else
                     {
-                        types[click++] += MainWindow.AllDevices.CounterModules[i - 1, n];
+                        types[typeIndex++] += MainWindow.AllDevices.CounterModules[i - 1, n];
                     }
 
                     if (MainWindow.AllDevices.CounterModules[i - 1, n] == 0)
@@ -1123,7 +1123,7 @@ namespace LoopCalc.Models
                 // Accessory slots follow the modules, at 32 to 35.
                 for (int n = 0; n < 4; n++)  //n - aksessuari
                 {
-                    types[click++] += MainWindow.AllDevices.CounterAccessories[i - 1, n];
+                    types[typeIndex++] += MainWindow.AllDevices.CounterAccessories[i - 1, n];
 
                     if (MainWindow.AllDevices.CounterAccessories[i - 1, n] == 0)
                         continue;
@@ -1162,7 +1162,7 @@ namespace LoopCalc.Models
                 // and the group starts in the final tally loop.
                 for (int n = 0; n < 44; n++)
                 {
-                    types[click++] += MainWindow.AllDevices.CounterSounders[i - 1, n];
+                    types[typeIndex++] += MainWindow.AllDevices.CounterSounders[i - 1, n];
 
                     if (MainWindow.AllDevices.CounterSounders[i - 1, n] == 0)
                         continue;
@@ -1249,28 +1249,28 @@ namespace LoopCalc.Models
             row.Cells[4].AddParagraph($"{consumSum:0}");
             row.Cells[4].Format.Alignment = ParagraphAlignment.Right;
             // Red if any reported loop failed.
-            if (redD1 || redD2)
+            if (redPanel || redExtender)
             {
                 row.Cells[4].Format.Font.Color = Colors.Red;
             }
 
-            row.Cells[5].AddParagraph(totalConnDev.ToString());
+            row.Cells[5].AddParagraph(totalLength.ToString());
             row.Cells[5].Format.Alignment = ParagraphAlignment.Right;
             // A thick line under the grand total row separates it from the per-type tally.
             row.Borders.Bottom.Width = 2;
 
-            // Rebuilds the index within each group from the flat slot index. click counts up with
+            // Rebuilds the index within each group from the flat slot index. typeIndex counts up with
             // i and drops back to 0 at each group start, 0, 10, 32 and 36. For example, slot 12
             // becomes module 2 and slot 33 becomes accessory 1.
-            click = 0;
+            typeIndex = 0;
             for (int i = 0; i < types.Length; i++)
             {
-                click++;
+                typeIndex++;
                 // These must match the group starts used when filling types. If they differ, names
                 // are taken from the wrong array row.
                 if (i == 0 || i == 10 || i == 32 || i == 36)
                 {
-                    click = 0;
+                    typeIndex = 0;
                 }
 
                 // Device types with no units on any loop are left out of the total tally.
@@ -1280,31 +1280,31 @@ namespace LoopCalc.Models
                 row = table.AddRow();
                 if (i < 10)
                 {
-                    row.Cells[0].AddParagraph(Application.Current!.Resources[MainWindow.AllDevices.ArrayDetectors[click, 0]]!.ToString()!);
-                    descr = MainWindow.AllDevices.ArrayDetectors[click, 0] + "_descr";
+                    row.Cells[0].AddParagraph(Application.Current!.Resources[MainWindow.AllDevices.ArrayDetectors[typeIndex, 0]]!.ToString()!);
+                    descr = MainWindow.AllDevices.ArrayDetectors[typeIndex, 0] + "_descr";
 
                     row.Cells[1].AddParagraph(Application.Current!.Resources[descr]!.ToString()!);
                 }
                 else if (i < 32)
                 {
-                    row.Cells[0].AddParagraph(Application.Current!.Resources[MainWindow.AllDevices.ArrayModules[click, 0]]!.ToString()!);
-                    descr = MainWindow.AllDevices.ArrayModules[click, 0] + "_descr";
+                    row.Cells[0].AddParagraph(Application.Current!.Resources[MainWindow.AllDevices.ArrayModules[typeIndex, 0]]!.ToString()!);
+                    descr = MainWindow.AllDevices.ArrayModules[typeIndex, 0] + "_descr";
 
                     row.Cells[1].AddParagraph(Application.Current!.Resources[descr]!.ToString()!);
                 }
                 else if (i < 36)
                 {
-                    row.Cells[0].AddParagraph(Application.Current!.Resources[MainWindow.AllDevices.ArrayAccessories[click, 0]]!.ToString()!);
-                    descr = MainWindow.AllDevices.ArrayAccessories[click, 0] + "_descr";
+                    row.Cells[0].AddParagraph(Application.Current!.Resources[MainWindow.AllDevices.ArrayAccessories[typeIndex, 0]]!.ToString()!);
+                    descr = MainWindow.AllDevices.ArrayAccessories[typeIndex, 0] + "_descr";
 
                     row.Cells[1].AddParagraph(Application.Current!.Resources[descr]!.ToString()!);
                 }
                 else if (i < 80)
                 {
-                    row.Cells[0].AddParagraph(Application.Current!.Resources[MainWindow.AllDevices.ArraySounders[click, 0]]!.ToString()!);
-                    descr = MainWindow.AllDevices.ArraySounders[click, 0] + "_descr";
+                    row.Cells[0].AddParagraph(Application.Current!.Resources[MainWindow.AllDevices.ArraySounders[typeIndex, 0]]!.ToString()!);
+                    descr = MainWindow.AllDevices.ArraySounders[typeIndex, 0] + "_descr";
 
-                    if (MainWindow.AllDevices.ArraySounders[click, 1] == "LOW")
+                    if (MainWindow.AllDevices.ArraySounders[typeIndex, 1] == "LOW")
                     {
                         row.Cells[1].AddParagraph(Application.Current!.Resources[descr]!.ToString()! + " - " + Application.Current!.Resources["snd_LowVolume"]!.ToString()!);
                     }
