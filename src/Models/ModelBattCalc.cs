@@ -169,7 +169,7 @@ namespace LoopCalc.Models
 			int indexFirstLineSensors = 0, indexLastLineSensors = 0, DetectorsNmbr = 0;
 			int j = 0;
 			double detTemp;
-			int ModulesCounter = 0, tempModulesCurr;
+			int ModulesCounter = 0;
 			int k, i;
 
 			#region Array init
@@ -227,7 +227,6 @@ namespace LoopCalc.Models
 						LoopsFireCurrent[i] += ModulesCounter * sounders[j, 0];
 						j++;
 					}
-					tempModulesCurr = 0;
 					j = 0;
 					for (int mod = 0; mod < 22; mod++) {
 						if (mod == 10 || mod == 12) {
@@ -244,17 +243,15 @@ namespace LoopCalc.Models
 							ModulesCounter -= MainWindow.AllDevices.CounterDevPerWEA[i, (mod - 18)];
 						}
 						LoopsNormalCurrent[i] += ModulesCounter * modules[j, 1];
-						tempModulesCurr = ModulesCounter;
-						LoopsFireCurrent[i] += tempModulesCurr * modules[j, 0];
-						ActivatedModulesFire += tempModulesCurr;
+						LoopsFireCurrent[i] += ModulesCounter * modules[j, 0];
+						ActivatedModulesFire += ModulesCounter;
 						j++;
 					}
 					LoopsNormalCurrent[i] += MainWindow.AllDevices.CounterAccessories[i, 0] * Double.Parse(MainWindow.AllDevices.ArrayAccessories[0, 3]);
 
 					ModulesCounter = MainWindow.AllDevices.CounterAccessories[i, 0];
-					tempModulesCurr = ModulesCounter;
-					LoopsFireCurrent[i] += tempModulesCurr * Double.Parse(MainWindow.AllDevices.ArrayAccessories[0, 2]);
-					ActivatedModulesFire += tempModulesCurr;
+					LoopsFireCurrent[i] += ModulesCounter * Double.Parse(MainWindow.AllDevices.ArrayAccessories[0, 2]);
+					ActivatedModulesFire += ModulesCounter;
 
 					j = 0;
 					for (; j < 9; j++) {
@@ -479,8 +476,8 @@ namespace LoopCalc.Models
 			PanelNormalCurrent /= Uin;
 			PanelFireCurrent /= Uin;
 
-			PanelNormalCurrent += (double)PanelLoops * LoopBoardCons;
-			PanelFireCurrent += (double)PanelLoops * LoopBoardCons;
+			PanelNormalCurrent += PanelLoops * LoopBoardCons;
+			PanelFireCurrent += PanelLoops * LoopBoardCons;
 			#endregion
 
 			#region Loops (Extender)
@@ -512,8 +509,8 @@ namespace LoopCalc.Models
 			ExtenderNormalCurrent /= Uin;
 			ExtenderFireCurrent /= Uin;
 
-			ExtenderNormalCurrent += (double)ExtenderLoops * LoopBoardCons;
-			ExtenderFireCurrent += (double)ExtenderLoops * LoopBoardCons;
+			ExtenderNormalCurrent += ExtenderLoops * LoopBoardCons;
+			ExtenderFireCurrent += ExtenderLoops * LoopBoardCons;
 			#endregion
 
             MainWindow.AllDevices.BattDebugValues[pDebug].Name="=========== LoopsConsumption =========";
@@ -588,7 +585,7 @@ namespace LoopCalc.Models
 			int indexFirstLineSensors = 0, indexLastLineSensors = 0, DetectorsNmbr = 0;
 			int j = 0;
 			double detTemp;
-			int ModulesCounter = 0, tempModulesCurr;
+			int ModulesCounter = 0;
 			int k, i;
 
 			#region Array init
@@ -667,8 +664,7 @@ namespace LoopCalc.Models
 							continue;
 						}
 						ModulesCounter = MainWindow.AllDevices.CounterModules[i, mod];
-						tempModulesCurr = ModulesCounter;
-						LoopsNormalCurrent[i] += tempModulesCurr * modules[j, 1];
+						LoopsNormalCurrent[i] += ModulesCounter * modules[j, 1];
 						j++;
 					}
 					LoopsNormalCurrent[i] += MainWindow.AllDevices.CounterAccessories[i, 0] * Double.Parse(MainWindow.AllDevices.ArrayAccessories[0, 3]);
@@ -751,7 +747,6 @@ namespace LoopCalc.Models
 					}
 				}
 
-				tempModulesCurr = 0;
 				j = 0;
 				for (int mod = 0; mod < 22; mod++) {
 					if (mod == 10 || mod == 12) {
@@ -761,9 +756,8 @@ namespace LoopCalc.Models
 						continue;
 					}
 					ModulesCounter = MainWindow.AllDevices.CounterModules[i, mod];
-					tempModulesCurr = ModulesCounter;
 					LoopsFireCurrent[i] += ModulesCounter * modules[j, 0];
-					ActivatedModulesFire += tempModulesCurr;
+					ActivatedModulesFire += ModulesCounter;
 					j++;
 				}
 				LoopsFireCurrent[i] += MainWindow.AllDevices.CounterAccessories[i, 0] * Double.Parse(MainWindow.AllDevices.ArrayAccessories[0, 2]);
@@ -1140,7 +1134,6 @@ namespace LoopCalc.Models
 			if (this.time_OnDuty_Backlight<ModelHardware.BATTERY_MIN_DEF_MAXES[ModelHardware.BATTERY_ON_DUTY_BACKLIGHT, 0]) {
 				this.time_OnDuty_Backlight=ModelHardware.BATTERY_MIN_DEF_MAXES[ModelHardware.BATTERY_ON_DUTY_BACKLIGHT, 0];
 			}
-			double time_OnFire = this.time_OnFire;
 			double battCapacity = MainWindow.AllDevices.OneBattCapacity;
 			double enReq_14544 = ModelBattCalc.CONSUM_EN5414coef;
 			// This is the charge a power module adds over the full duty plus fire time, at a fixed
