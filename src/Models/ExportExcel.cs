@@ -621,7 +621,7 @@ namespace LoopCalc.Models
             row = sheet.CreateRow(rowCnt);
             cell = row.CreateCell(1);
             cell.CellStyle = styles["bold11_thin"];
-            cell.SetCellValue(((ResourceDictionary)Application.Current.Resources)["xls_FirePanel"].ToString());
+            cell.SetCellValue(Application.Current.Resources["xls_FirePanel"].ToString());
             // The description always spans the merged columns D to F. Borders are drawn on the
             // range because cells inside a merge do not show their own style borders.
             cra = new CellRangeAddress(rowCnt, rowCnt, 3, 5);
@@ -656,15 +656,15 @@ namespace LoopCalc.Models
             // the description empty.
             if (MainWindow.AllDevices.PanelType == 0)
             {
-                cell.SetCellValue(((ResourceDictionary)Application.Current.Resources)["xls_Panel_IRIS8_descr"].ToString());
+                cell.SetCellValue(Application.Current.Resources["xls_Panel_IRIS8_descr"].ToString());
             }
             else if (MainWindow.AllDevices.PanelType == 1)
             {
-                cell.SetCellValue(((ResourceDictionary)Application.Current.Resources)["xls_Panel_IRIS4_descr"].ToString());
+                cell.SetCellValue(Application.Current.Resources["xls_Panel_IRIS4_descr"].ToString());
             }
             else if (MainWindow.AllDevices.PanelType == 2)
             {
-                cell.SetCellValue(((ResourceDictionary)Application.Current.Resources)["xls_Panel_SIMPO_descr"].ToString());
+                cell.SetCellValue(Application.Current.Resources["xls_Panel_SIMPO_descr"].ToString());
             }
             cra = new CellRangeAddress(rowCnt, rowCnt, 3, 5);
             RegionUtil.SetBorderTop((int)BorderStyle.Thin, cra, sheet);
@@ -686,7 +686,7 @@ namespace LoopCalc.Models
 
             cell = row.CreateCell(1);
             cell.CellStyle = styles["bold11_thin"];
-            cell.SetCellValue(((ResourceDictionary)Application.Current.Resources)["xls_LoopCtrls"].ToString());
+            cell.SetCellValue(Application.Current.Resources["xls_LoopCtrls"].ToString());
             cra = new CellRangeAddress(rowCnt, rowCnt, 3, 5);
             RegionUtil.SetBorderTop((int)BorderStyle.Thin, cra, sheet);
             RegionUtil.SetBorderLeft((int)BorderStyle.Thin, cra, sheet);
@@ -704,10 +704,10 @@ namespace LoopCalc.Models
             cell.CellStyle = styles["bold11_thin"];
             cell = row.CreateCell(2);
             cell.CellStyle = styles["norm11_thin"];
-            cell.SetCellValue(((ResourceDictionary)Application.Current.Resources)["xls_LoopExp"].ToString());
+            cell.SetCellValue(Application.Current.Resources["xls_LoopExp"].ToString());
             cell = row.CreateCell(3);
             cell.CellStyle = styles["norm11_thin"];
-            cell.SetCellValue(((ResourceDictionary)Application.Current.Resources)["xls_LoopCtrls_descr"].ToString());
+            cell.SetCellValue(Application.Current.Resources["xls_LoopCtrls_descr"].ToString());
             cra = new CellRangeAddress(rowCnt, rowCnt, 3, 5);
             RegionUtil.SetBorderTop((int)BorderStyle.Thin, cra, sheet);
             RegionUtil.SetBorderLeft((int)BorderStyle.Thin, cra, sheet);
@@ -836,13 +836,13 @@ namespace LoopCalc.Models
                         cell.CellStyle = styles["bold11_thin"];
                         cell = row.CreateCell(2);
                         cell.CellStyle = styles["norm11_thin"];
-                        cell.SetCellValue(((ResourceDictionary)Application.Current.Resources)[MainWindow.AllDevices.ArrayDetectors[j, 0]].ToString());
+                        cell.SetCellValue(Application.Current.Resources[MainWindow.AllDevices.ArrayDetectors[j, 0]].ToString());
                         // имя модуля
                         cell = row.CreateCell(3);
                         cell.CellStyle = styles["norm11_thin"];
 
                         descrParam = MainWindow.AllDevices.ArrayDetectors[j, 0] + "_descr";
-                        descr = ((ResourceDictionary)Application.Current.Resources)[descrParam].ToString();
+                        descr = Application.Current.Resources[descrParam].ToString();
 
                         cell.SetCellValue(descr);
                         cra = new CellRangeAddress(rowCnt, rowCnt, 3, 5);
@@ -885,7 +885,7 @@ namespace LoopCalc.Models
                 {
                     cell = row_devhdr.CreateCell(1);
                     cell.CellStyle = styles["bold11_thin"];
-                    cell.SetCellValue(((ResourceDictionary)Application.Current.Resources)["cap_DevDet"].ToString());
+                    cell.SetCellValue(Application.Current.Resources["cap_DevDet"].ToString());
                     cra = new CellRangeAddress(row_devhdr.RowNum, row_devhdr.RowNum, 3, 5);
                     RegionUtil.SetBorderTop((int)BorderStyle.Thin, cra, sheet);
                     RegionUtil.SetBorderLeft((int)BorderStyle.Thin, cra, sheet);
@@ -934,13 +934,13 @@ namespace LoopCalc.Models
                     cell.CellStyle = styles["bold11_thin"];
                     cell = row.CreateCell(2);
                     cell.CellStyle = styles["norm11_thin"];
-                    cell.SetCellValue(((ResourceDictionary)Application.Current.Resources)[MainWindow.AllDevices.ArrayModules[j, 0]].ToString());
+                    cell.SetCellValue(Application.Current.Resources[MainWindow.AllDevices.ArrayModules[j, 0]].ToString());
                     // имя модуля
                     cell = row.CreateCell(3);
                     cell.CellStyle = styles["norm11_thin"];
 
                     descrParam = MainWindow.AllDevices.ArrayModules[j, 0] + "_descr";
-                    descr = ((ResourceDictionary)Application.Current.Resources)[descrParam].ToString();
+                    descr = Application.Current.Resources[descrParam].ToString();
                     cell.SetCellValue(descr);
                     cra = new CellRangeAddress(rowCnt, rowCnt, 3, 5);
                     RegionUtil.SetBorderTop((int)BorderStyle.Thin, cra, sheet);
@@ -980,12 +980,12 @@ namespace LoopCalc.Models
                     cell.CellStyle = styles["bold11_thin"];
                     cell = row.CreateCell(2);
                     cell.CellStyle = styles["norm11_thin"];
-                    cell.SetCellValue(((ResourceDictionary)Application.Current.Resources)[MainWindow.AllDevices.ArrayAccessories[k, 0]].ToString());
+                    cell.SetCellValue(Application.Current.Resources[MainWindow.AllDevices.ArrayAccessories[k, 0]].ToString());
 
                     cell = row.CreateCell(3);
                     cell.CellStyle = styles["norm11_thin"];
                     descrParam = MainWindow.AllDevices.ArrayAccessories[k, 0] + "_descr";
-                    descr = ((ResourceDictionary)Application.Current.Resources)[descrParam].ToString();
+                    descr = Application.Current.Resources[descrParam].ToString();
 
                     cell.SetCellValue(descr);
                     cra = new CellRangeAddress(rowCnt, rowCnt, 3, 5);
@@ -1021,7 +1021,7 @@ namespace LoopCalc.Models
                 {
                     cell = row_devhdr.CreateCell(1);
                     cell.CellStyle = styles["bold11_thin"];
-                    cell.SetCellValue(((ResourceDictionary)Application.Current.Resources)["cap_DevMod"].ToString());
+                    cell.SetCellValue(Application.Current.Resources["cap_DevMod"].ToString());
                     cra = new CellRangeAddress(row_devhdr.RowNum, row_devhdr.RowNum, 3, 5);
                     RegionUtil.SetBorderTop((int)BorderStyle.Thin, cra, sheet);
                     RegionUtil.SetBorderLeft((int)BorderStyle.Thin, cra, sheet);
@@ -1059,7 +1059,7 @@ namespace LoopCalc.Models
                     cell.CellStyle = styles["bold11_thin"];
                     cell = row.CreateCell(2);
                     cell.CellStyle = styles["norm11_thin"];
-                    cell.SetCellValue(((ResourceDictionary)Application.Current.Resources)[MainWindow.AllDevices.ArraySounders[j, 0]].ToString());
+                    cell.SetCellValue(Application.Current.Resources[MainWindow.AllDevices.ArraySounders[j, 0]].ToString());
                     // имя модуля
                     cell = row.CreateCell(3);
                     cell.CellStyle = styles["norm11_thin"];
@@ -1069,11 +1069,11 @@ namespace LoopCalc.Models
                     // longer text counts toward the row-height check.
                     if (MainWindow.AllDevices.ArraySounders[j, 1] == "LOW")
                     {
-                        descr = ((ResourceDictionary)Application.Current.Resources)[descrParam].ToString() + " - " + ((ResourceDictionary)Application.Current.Resources)["snd_LowVolume"].ToString();
+                        descr = Application.Current.Resources[descrParam].ToString() + " - " + Application.Current.Resources["snd_LowVolume"].ToString();
                     }
                     else
                     {
-                        descr = ((ResourceDictionary)Application.Current.Resources)[descrParam].ToString();
+                        descr = Application.Current.Resources[descrParam].ToString();
                     }
 
                     cell.SetCellValue(descr);
@@ -1111,7 +1111,7 @@ namespace LoopCalc.Models
                 {
                     cell = row_devhdr.CreateCell(1);
                     cell.CellStyle = styles["bold11_thin"];
-                    cell.SetCellValue(((ResourceDictionary)Application.Current.Resources)["cap_DevSnd"].ToString());
+                    cell.SetCellValue(Application.Current.Resources["cap_DevSnd"].ToString());
                     cra = new CellRangeAddress(row_devhdr.RowNum, row_devhdr.RowNum, 3, 5);
                     RegionUtil.SetBorderTop((int)BorderStyle.Thin, cra, sheet);
                     RegionUtil.SetBorderLeft((int)BorderStyle.Thin, cra, sheet);
@@ -1138,7 +1138,7 @@ namespace LoopCalc.Models
             // заголовок
             row = sheet.CreateRow(rowCnt);
             cell = row.CreateCell(1);
-            cell.SetCellValue(((ResourceDictionary)Application.Current.Resources)["pdf_PanelConf"].ToString());
+            cell.SetCellValue(Application.Current.Resources["pdf_PanelConf"].ToString());
             cell.CellStyle = styles["bold13_none"];
             // Title merged across B to G with a medium frame.
             cra = new CellRangeAddress(rowCnt, rowCnt, 1, 6);
@@ -1152,30 +1152,30 @@ namespace LoopCalc.Models
             row = sheet.CreateRow(rowCnt);
 
             cell = row.CreateCell(1);
-            cell.SetCellValue(((ResourceDictionary)Application.Current.Resources)["cap_Loop"].ToString() + " №");
+            cell.SetCellValue(Application.Current.Resources["cap_Loop"].ToString() + " №");
             cell.CellStyle = styles["bold11_left"];
             cell = row.CreateCell(2);
-            cell.SetCellValue(((ResourceDictionary)Application.Current.Resources)["pdf_TotalDev"].ToString());
+            cell.SetCellValue(Application.Current.Resources["pdf_TotalDev"].ToString());
             cell.CellStyle = styles["bold11_none"];
             cell = row.CreateCell(3);
-            cell.SetCellValue(((ResourceDictionary)Application.Current.Resources)["pdf_Consumption"].ToString());
+            cell.SetCellValue(Application.Current.Resources["pdf_Consumption"].ToString());
             cell.CellStyle = styles["bold11_none"];
             cell = row.CreateCell(4);
-            cell.SetCellValue(((ResourceDictionary)Application.Current.Resources)["full_CS"].ToString());
+            cell.SetCellValue(Application.Current.Resources["full_CS"].ToString());
             cell.CellStyle = styles["bold11_none"];
             cell = row.CreateCell(5);
-            cell.SetCellValue(((ResourceDictionary)Application.Current.Resources)["full_Rc"].ToString());
+            cell.SetCellValue(Application.Current.Resources["full_Rc"].ToString());
             cell.CellStyle = styles["bold11_none"];
             cell = row.CreateCell(6);
             // The loop-length header names class A or class B. For any other class value the cell
             // stays empty.
             if (MainWindow.ObjViewModelLoopCalc._displayClassNr == "0")
             {
-                cell.SetCellValue(((ResourceDictionary)Application.Current.Resources)["full_LL"].ToString() + "\n" + ((ResourceDictionary)Application.Current.Resources)["pdf_ClassA"].ToString());
+                cell.SetCellValue(Application.Current.Resources["full_LL"].ToString() + "\n" + Application.Current.Resources["pdf_ClassA"].ToString());
             }
             else if (MainWindow.ObjViewModelLoopCalc._displayClassNr == "1")
             {
-                cell.SetCellValue(((ResourceDictionary)Application.Current.Resources)["full_LL"].ToString() + "\n" + ((ResourceDictionary)Application.Current.Resources)["pdf_ClassB"].ToString());
+                cell.SetCellValue(Application.Current.Resources["full_LL"].ToString() + "\n" + Application.Current.Resources["pdf_ClassB"].ToString());
             }
             cell.CellStyle = styles["bold11_right"];
             // Tall enough for the two-line loop-length header.
@@ -1195,7 +1195,7 @@ namespace LoopCalc.Models
             string panelName_BOSEC = panelName;
             if (bosec)
             {
-                panelName_BOSEC = panelName_BOSEC + " " + ((ResourceDictionary)Application.Current.Resources)["lbl_BOSEC"].ToString();
+                panelName_BOSEC = panelName_BOSEC + " " + Application.Current.Resources["lbl_BOSEC"].ToString();
             }
 
             rowCnt += 1;
@@ -1221,7 +1221,7 @@ namespace LoopCalc.Models
                     row = sheet.CreateRow(rowCnt);
                     cell = row.CreateCell(1);
                     cell.CellStyle = styles["bold12_none_graybkg"];
-                    cell.SetCellValue(((ResourceDictionary)Application.Current.Resources)["per_Extender"].ToString());
+                    cell.SetCellValue(Application.Current.Resources["per_Extender"].ToString());
                     cra = new CellRangeAddress(rowCnt, rowCnt, 1, 6);
                     RegionUtil.SetBorderTop((int)BorderStyle.None, cra, sheet);
                     RegionUtil.SetBorderLeft((int)BorderStyle.Medium, cra, sheet);
@@ -1234,7 +1234,7 @@ namespace LoopCalc.Models
                 row = sheet.CreateRow(rowCnt);
 
                 cell = row.CreateCell(1);
-                cell.SetCellValue(((ResourceDictionary)Application.Current.Resources)["cap_Loop"].ToString() + " " + i);
+                cell.SetCellValue(Application.Current.Resources["cap_Loop"].ToString() + " " + i);
                 // The last loop row uses the "bottom" styles so the medium frame closes under it.
                 if (i == num_loops)
                 {
@@ -1645,7 +1645,7 @@ namespace LoopCalc.Models
             // заголовок
             row = sheet.CreateRow(rowCnt);
             cell = row.CreateCell(1);
-            cell.SetCellValue(((ResourceDictionary)Application.Current.Resources)["pdf_PanelsConsum"].ToString());
+            cell.SetCellValue(Application.Current.Resources["pdf_PanelsConsum"].ToString());
             cell.CellStyle = styles["bold12_med_graybkg"];
             cra = new CellRangeAddress(rowCnt, rowCnt, 1, 3);
             RegionUtil.SetBorderTop((int)BorderStyle.Medium, cra, sheet);
@@ -1654,7 +1654,7 @@ namespace LoopCalc.Models
             RegionUtil.SetBorderBottom((int)BorderStyle.Medium, cra, sheet);
             sheet.AddMergedRegion(cra);
             cell = row.CreateCell(4);
-            cell.SetCellValue(((ResourceDictionary)Application.Current.Resources)["pdf_ReqHours"].ToString());
+            cell.SetCellValue(Application.Current.Resources["pdf_ReqHours"].ToString());
             cell.CellStyle = styles["bold12_med_graybkg"];
             cra = new CellRangeAddress(rowCnt, rowCnt, 4, 6);
             RegionUtil.SetBorderTop((int)BorderStyle.Medium, cra, sheet);
@@ -1668,7 +1668,7 @@ namespace LoopCalc.Models
             row.Height = (short)500;
 
             cell = row.CreateCell(1);
-            cell.SetCellValue(((ResourceDictionary)Application.Current.Resources)["lbl_ConsumptionTotalPan"].ToString());
+            cell.SetCellValue(Application.Current.Resources["lbl_ConsumptionTotalPan"].ToString());
             cell.CellStyle = styles["norm13_none"];
             cell = row.CreateCell(3);
             // Panel total in amperes, with two decimals.
@@ -1682,13 +1682,13 @@ namespace LoopCalc.Models
                 cell.CellStyle = styles["bold13_bottom"];
             }
             cell = row.CreateCell(4);
-            cell.SetCellValue(((ResourceDictionary)Application.Current.Resources)["bat_DutyTime"].ToString());
+            cell.SetCellValue(Application.Current.Resources["bat_DutyTime"].ToString());
             cell.CellStyle = styles["norm11_left"];
             cell = row.CreateCell(5);
-            cell.SetCellValue(((ResourceDictionary)Application.Current.Resources)["bat_FireTime"].ToString());
+            cell.SetCellValue(Application.Current.Resources["bat_FireTime"].ToString());
             cell.CellStyle = styles["norm11_none"];
             cell = row.CreateCell(6);
-            cell.SetCellValue(((ResourceDictionary)Application.Current.Resources)["pdf_BattCapacity"].ToString());
+            cell.SetCellValue(Application.Current.Resources["pdf_BattCapacity"].ToString());
             cell.CellStyle = styles["norm11_right"];
 
             rowCnt += 1;
@@ -1726,7 +1726,7 @@ namespace LoopCalc.Models
             if (MainWindow.AllDevices.PanelType == 0)
             {
                 cell = row.CreateCell(1);
-                cell.SetCellValue(((ResourceDictionary)Application.Current.Resources)["lbl_ConsumptionTotalExt"].ToString());
+                cell.SetCellValue(Application.Current.Resources["lbl_ConsumptionTotalExt"].ToString());
                 cell.CellStyle = styles["norm13_none"];
                 cra = new CellRangeAddress(rowCnt, rowCnt, 1, 2);
                 RegionUtil.SetBorderTop((int)BorderStyle.Medium, cra, sheet);
@@ -1772,7 +1772,7 @@ namespace LoopCalc.Models
             // --------------------------------------------------
             row = sheet.CreateRow(rowCnt);
             cell = row.CreateCell(1);
-            cell.SetCellValue(((ResourceDictionary)Application.Current.Resources)["pdf_CapacityCalc"].ToString());
+            cell.SetCellValue(Application.Current.Resources["pdf_CapacityCalc"].ToString());
             cell.CellStyle = styles["bold12_med_graybkg"];
             // The title spans B to G only when the extender half exists, otherwise B to D.
             if (MainWindow.AllDevices.PanelType == 0)
@@ -1797,7 +1797,7 @@ namespace LoopCalc.Models
             rowCnt += 1;
             row = sheet.CreateRow(rowCnt);
             cell = row.CreateCell(1);
-            cell.SetCellValue(((ResourceDictionary)Application.Current.Resources)["per_Panel"].ToString() + " (" + panelName + ")");
+            cell.SetCellValue(Application.Current.Resources["per_Panel"].ToString() + " (" + panelName + ")");
             cell.CellStyle = styles["bold12_med"];
             cra = new CellRangeAddress(rowCnt, rowCnt, 1, 3);
             RegionUtil.SetBorderTop((int)BorderStyle.Medium, cra, sheet);
@@ -1808,7 +1808,7 @@ namespace LoopCalc.Models
             if (MainWindow.AllDevices.PanelType == 0)
             { 
                 cell = row.CreateCell(4);
-                cell.SetCellValue(((ResourceDictionary)Application.Current.Resources)["per_Extender"].ToString());
+                cell.SetCellValue(Application.Current.Resources["per_Extender"].ToString());
                 cell.CellStyle = styles["bold12_med"];
                 cra = new CellRangeAddress(rowCnt, rowCnt, 4, 6);
                 RegionUtil.SetBorderTop((int)BorderStyle.Medium, cra, sheet);
@@ -1824,7 +1824,7 @@ namespace LoopCalc.Models
             row.Height = (short)700;
 
             cell = row.CreateCell(1);
-            cell.SetCellValue(((ResourceDictionary)Application.Current.Resources)["pdf_CalcCapacity"].ToString());
+            cell.SetCellValue(Application.Current.Resources["pdf_CalcCapacity"].ToString());
             cell.CellStyle = styles["norm11_bottomleft"];
 
             // Type 2 shows only the capacity, so B to D are merged into one cell with no module or
@@ -1832,10 +1832,10 @@ namespace LoopCalc.Models
             if (MainWindow.AllDevices.PanelType != 2)
             {
                 cell = row.CreateCell(2);
-                cell.SetCellValue(((ResourceDictionary)Application.Current.Resources)["bat_Modules"].ToString());
+                cell.SetCellValue(Application.Current.Resources["bat_Modules"].ToString());
                 cell.CellStyle = styles["norm11_bottom"];
                 cell = row.CreateCell(3);
-                cell.SetCellValue(((ResourceDictionary)Application.Current.Resources)["bat_PS72Accums"].ToString());
+                cell.SetCellValue(Application.Current.Resources["bat_PS72Accums"].ToString());
                 cell.CellStyle = styles["norm11_bottomright"];
             }
             else
@@ -1851,13 +1851,13 @@ namespace LoopCalc.Models
             if (MainWindow.AllDevices.PanelType == 0)
             {
                 cell = row.CreateCell(4);
-                cell.SetCellValue(((ResourceDictionary)Application.Current.Resources)["pdf_CalcCapacity"].ToString());
+                cell.SetCellValue(Application.Current.Resources["pdf_CalcCapacity"].ToString());
                 cell.CellStyle = styles["norm11_bottomleft"];
                 cell = row.CreateCell(5);
-                cell.SetCellValue(((ResourceDictionary)Application.Current.Resources)["bat_Modules"].ToString());
+                cell.SetCellValue(Application.Current.Resources["bat_Modules"].ToString());
                 cell.CellStyle = styles["norm11_bottom"];
                 cell = row.CreateCell(6);
-                cell.SetCellValue(((ResourceDictionary)Application.Current.Resources)["bat_PS72Accums"].ToString());
+                cell.SetCellValue(Application.Current.Resources["bat_PS72Accums"].ToString());
                 cell.CellStyle = styles["norm11_bottomright"];
             }
 
@@ -1918,8 +1918,8 @@ namespace LoopCalc.Models
             // The author property of the file is taken from the company name in the entry
             // assembly's version info.
             coreProps.Creator = System.Diagnostics.FileVersionInfo.GetVersionInfo(System.Reflection.Assembly.GetEntryAssembly().Location).CompanyName;
-            coreProps.Title = ((ResourceDictionary)Application.Current.Resources)["pdf_InfoTitle"].ToString();
-            coreProps.Subject = ((ResourceDictionary)Application.Current.Resources)["pdf_InfoSubject"].ToString();
+            coreProps.Title = Application.Current.Resources["pdf_InfoTitle"].ToString();
+            coreProps.Subject = Application.Current.Resources["pdf_InfoSubject"].ToString();
 
             Dictionary<string, ICellStyle> styles = CreateStyles(workbook);
 
@@ -1936,7 +1936,7 @@ namespace LoopCalc.Models
             // таблица 1
             ICell cell = row.CreateCell(1);
             cell.CellStyle = styles["bold11_med"];
-            cell.SetCellValue(((ResourceDictionary)Application.Current.Resources)["xls_ProjectName"].ToString());
+            cell.SetCellValue(Application.Current.Resources["xls_ProjectName"].ToString());
 
             CellRangeAddress cra = new CellRangeAddress(row.RowNum, row.RowNum, 1, 2);
             RegionUtil.SetBorderTop((int)BorderStyle.Medium, cra, sheet);
@@ -1958,7 +1958,7 @@ namespace LoopCalc.Models
             // таблица 2
             row = sheet.CreateRow(2);
             cell = row.CreateCell(1);
-            cell.SetCellValue(((ResourceDictionary)Application.Current.Resources)["xls_BOMdate"].ToString());
+            cell.SetCellValue(Application.Current.Resources["xls_BOMdate"].ToString());
             cell.CellStyle = styles["bold11_med"];
             cra = new CellRangeAddress(row.RowNum, row.RowNum, 1, 2);
             RegionUtil.SetBorderTop((int)BorderStyle.Medium, cra, sheet);
@@ -1981,7 +1981,7 @@ namespace LoopCalc.Models
             // заголовок "Спецификация"
             row = sheet.CreateRow(4);
             cell = row.CreateCell(1);
-            cell.SetCellValue(((ResourceDictionary)Application.Current.Resources)["xls_BOM"].ToString());
+            cell.SetCellValue(Application.Current.Resources["xls_BOM"].ToString());
             cell.CellStyle = styles["bold13_thin"];
             cra = new CellRangeAddress(4, 4, 1, 6);
             RegionUtil.SetBorderTop((int)BorderStyle.Thin, cra, sheet);
@@ -1993,13 +1993,13 @@ namespace LoopCalc.Models
             // гловок таблицы "Спецификация"
             row = sheet.CreateRow(5);
             cell = row.CreateCell(1);
-            cell.SetCellValue(((ResourceDictionary)Application.Current.Resources)["xls_Category"].ToString());
+            cell.SetCellValue(Application.Current.Resources["xls_Category"].ToString());
             cell.CellStyle = styles["bold11_thin_graybkg"];
             cell = row.CreateCell(2);
-            cell.SetCellValue(((ResourceDictionary)Application.Current.Resources)["xls_Model"].ToString());
+            cell.SetCellValue(Application.Current.Resources["xls_Model"].ToString());
             cell.CellStyle = styles["bold11_thin_graybkg"];
             cell = row.CreateCell(3);
-            cell.SetCellValue(((ResourceDictionary)Application.Current.Resources)["xls_Description"].ToString());
+            cell.SetCellValue(Application.Current.Resources["xls_Description"].ToString());
             cell.CellStyle = styles["bold11_thin_graybkg"];
             cra = new CellRangeAddress(5, 5, 3, 5);
             RegionUtil.SetBorderTop((int)BorderStyle.Thin, cra, sheet);
@@ -2008,7 +2008,7 @@ namespace LoopCalc.Models
             RegionUtil.SetBorderBottom((int)BorderStyle.Thin, cra, sheet);
             sheet.AddMergedRegion(cra);
             cell = row.CreateCell(6);
-            cell.SetCellValue(((ResourceDictionary)Application.Current.Resources)["xls_Quantity"].ToString());
+            cell.SetCellValue(Application.Current.Resources["xls_Quantity"].ToString());
             cell.CellStyle = styles["bold11_thin_graybkg"];
 
             cell.CellStyle = styles["bold11_thin_graybkg"];
