@@ -1596,7 +1596,7 @@ namespace LoopCalc.Models
 
                 // A nonzero result means the calculation failed. "No devices" is excluded so that
                 // empty loops are not shown in red.
-                if ((int)ModelLoopCalc.PrevCalcResults[i - 1] != 0 && ModelLoopCalc.PrevCalcResults[i - 1] != ModelHardware.AllCalcResults.ERROR_NO_DEVICES)
+                if (ModelLoopCalc.PrevCalcResults[i - 1] != ModelHardware.AllCalcResults.NO_ERROR && ModelLoopCalc.PrevCalcResults[i - 1] != ModelHardware.AllCalcResults.ERROR_NO_DEVICES)
                 {
                     for (int k = 1; k <= 6; k++)
                     {

@@ -597,7 +597,7 @@ namespace LoopCalc.Models
                 // A loop counts as correct when its previous result is 0 or ERROR_NO_DEVICES. An
                 // empty loop is therefore never shown in red. Any other result turns the whole row
                 // red.
-                if ((int)ModelLoopCalc.PrevCalcResults[i - 1] == 0 || ModelLoopCalc.PrevCalcResults[i - 1] == ModelHardware.AllCalcResults.ERROR_NO_DEVICES)
+                if (ModelLoopCalc.PrevCalcResults[i - 1] == ModelHardware.AllCalcResults.NO_ERROR || ModelLoopCalc.PrevCalcResults[i - 1] == ModelHardware.AllCalcResults.ERROR_NO_DEVICES)
                 {
                     row.Format.Font.Color = Colors.Black;
                 }
@@ -954,7 +954,7 @@ namespace LoopCalc.Models
                 var para = row.Cells[0].AddParagraph(Application.Current!.Resources["cap_Loop"]!.ToString()! + " " + i + " - ");
                 // Same correct test as in the overview table. A correct loop shows the text for
                 // result 0, in black and not bold.
-                if ((int)ModelLoopCalc.PrevCalcResults[i - 1] == 0 || ModelLoopCalc.PrevCalcResults[i - 1] == ModelHardware.AllCalcResults.ERROR_NO_DEVICES)
+                if (ModelLoopCalc.PrevCalcResults[i - 1] == ModelHardware.AllCalcResults.NO_ERROR || ModelLoopCalc.PrevCalcResults[i - 1] == ModelHardware.AllCalcResults.ERROR_NO_DEVICES)
                 {
                     descr = Application.Current!.Resources[MainWindow.AllDevices.AllCalcResults_Strings[0]]!.ToString()!;
                 }
@@ -1000,7 +1000,7 @@ namespace LoopCalc.Models
                 consumSum += MainWindow.AllDevices.Consumption[i - 1];
                 // The consumption cell turns red under the same rule as the loop row in the
                 // overview.
-                if ((int)ModelLoopCalc.PrevCalcResults[i - 1] != 0 && ModelLoopCalc.PrevCalcResults[i - 1] != ModelHardware.AllCalcResults.ERROR_NO_DEVICES)
+                if (ModelLoopCalc.PrevCalcResults[i - 1] != ModelHardware.AllCalcResults.NO_ERROR && ModelLoopCalc.PrevCalcResults[i - 1] != ModelHardware.AllCalcResults.ERROR_NO_DEVICES)
                 {
                     row.Cells[4].Format.Font.Color = Colors.Red;
                 }
