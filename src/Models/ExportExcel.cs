@@ -647,7 +647,7 @@ namespace LoopCalc.Models
             if (panelName.Length > NAME_SYMB_COUNT)
             {
                 double rows = Math.Ceiling((double)panelName.Length / (double)NAME_SYMB_COUNT);
-                row.Height = (short)(rows * (short)280);
+                row.Height = (short)(rows * 280);
             }
 
             cell = row.CreateCell(3);
@@ -788,7 +788,7 @@ namespace LoopCalc.Models
             cell = row.CreateCell(6);
             cell.CellStyle = styles["norm11_thin_center"];
             // Stays -1 only for a panel type other than 0, 1 or 2.
-            cell.SetCellValue((double)num_active_loops);
+            cell.SetCellValue(num_active_loops);
 
             // -----------------------------------------------------------
             // Устройства
@@ -855,7 +855,7 @@ namespace LoopCalc.Models
                         if (descr.Length > ONE_ROW_SYMB_COUNT)
                         {
                             double rows = Math.Ceiling((double)descr.Length / (double)ONE_ROW_SYMB_COUNT);
-                            row.Height = (short)(rows * (short)280);
+                            row.Height = (short)(rows * 280);
                         }
 
                         // кол-во модулей
@@ -952,7 +952,7 @@ namespace LoopCalc.Models
                     if (descr.Length > ONE_ROW_SYMB_COUNT)
                     {
                         double rows = Math.Ceiling((double)descr.Length / (double)ONE_ROW_SYMB_COUNT);
-                        row.Height = (short)(rows * (short)280);
+                        row.Height = (short)(rows * 280);
                     }
 
                     // кол-во модулей
@@ -998,7 +998,7 @@ namespace LoopCalc.Models
                     if (descr.Length > ONE_ROW_SYMB_COUNT)
                     {
                         double rows = Math.Ceiling((double)descr.Length / (double)ONE_ROW_SYMB_COUNT);
-                        row.Height = (short)(rows * (short)280);
+                        row.Height = (short)(rows * 280);
                     }
 
                     cell = row.CreateCell(6);
@@ -1087,7 +1087,7 @@ namespace LoopCalc.Models
                     if (descr.Length > ONE_ROW_SYMB_COUNT)
                     {
                         double rows = Math.Ceiling((double)descr.Length / (double)ONE_ROW_SYMB_COUNT);
-                        row.Height = (short)(rows * (short)280);
+                        row.Height = (short)(rows * 280);
                     }
 
                     // кол-во модулей
@@ -1179,7 +1179,7 @@ namespace LoopCalc.Models
             }
             cell.CellStyle = styles["bold11_right"];
             // Tall enough for the two-line loop-length header.
-            row.Height = (short)600;
+            row.Height = 600;
 
             // Widths are in 1/256 of a character width. The configuration table sets the widths
             // for the whole sheet, including the bill of materials above it.
@@ -1665,7 +1665,7 @@ namespace LoopCalc.Models
 
             rowCnt += 1;
             row = sheet.CreateRow(rowCnt);
-            row.Height = (short)500;
+            row.Height = 500;
 
             cell = row.CreateCell(1);
             cell.SetCellValue(Application.Current.Resources["lbl_ConsumptionTotalPan"].ToString());
@@ -1821,7 +1821,7 @@ namespace LoopCalc.Models
             rowCnt += 1;
             row = sheet.CreateRow(rowCnt);
             // Tall enough for the wrapped column captions.
-            row.Height = (short)700;
+            row.Height = 700;
 
             cell = row.CreateCell(1);
             cell.SetCellValue(Application.Current.Resources["pdf_CalcCapacity"].ToString());
