@@ -846,8 +846,8 @@ namespace LoopCalc.Models
 			int PanelLoops) {
 			double cur;
 
-			double onecoefF = CONSUM_SIMPO_Iout[0];
-			double twocoefF = CONSUM_SIMPO_Iout[2];
+			double lowCurrent = CONSUM_SIMPO_Iout[0];
+			double highCurrent = CONSUM_SIMPO_Iout[2];
 			double effF;
 			double standbyF = LoopBoardConsArr[2];
 
@@ -855,12 +855,12 @@ namespace LoopCalc.Models
 			cur = LoopsNormalCurrent[0] + LoopsNormalCurrent[1];
 
 			if (cur > 0.0) {
-				if (cur > twocoefF) {
+				if (cur > highCurrent) {
 					effF = CONSUM_SIMPO_Eta[2];
-				} else if (cur < onecoefF) {
+				} else if (cur < lowCurrent) {
 					effF = CONSUM_SIMPO_Eta[0];
 				} else {
-					effF = CONSUM_SIMPO_Eta[0] + ((cur - onecoefF) * CONSUM_SIMPO_Eta[1]);
+					effF = CONSUM_SIMPO_Eta[0] + ((cur - lowCurrent) * CONSUM_SIMPO_Eta[1]);
 				}
 
 				PanelNormalCurrent = cur * CONSUM_SIMPO_Uout / CONSUM_SIMPO_Uin / effF;
@@ -868,12 +868,12 @@ namespace LoopCalc.Models
 
 			cur = LoopsFireCurrent[0] + LoopsFireCurrent[1];
 			if (cur > 0.0) {
-				if (cur > twocoefF) {
+				if (cur > highCurrent) {
 					effF = CONSUM_SIMPO_Eta[2];
-				} else if (cur < onecoefF) {
+				} else if (cur < lowCurrent) {
 					effF = CONSUM_SIMPO_Eta[0];
 				} else {
-					effF = CONSUM_SIMPO_Eta[0] + ((cur - onecoefF) * CONSUM_SIMPO_Eta[1]);
+					effF = CONSUM_SIMPO_Eta[0] + ((cur - lowCurrent) * CONSUM_SIMPO_Eta[1]);
 				}
 
 				PanelFireCurrent = cur * CONSUM_SIMPO_Uout / CONSUM_SIMPO_Uin / effF;
@@ -902,16 +902,16 @@ namespace LoopCalc.Models
 		/// accumulated.
 		/// </summary>
 		private void OutputsConsumption_SIMPO(ref double PanelOutsNormalCurrent, ref double PanelOutsFireCurrent) {
-			double coef = CONSUM_SIMPO_RELAY;
-			double oneCoef=CONSUM_SIMPO_Outputs[0];
-			double twoCoef = CONSUM_SIMPO_Outputs[2];
-			double uiCoef = CONSUM_SIMPO_Outputs[1];
+			double relayCurrent = CONSUM_SIMPO_RELAY;
+			double efficiency=CONSUM_SIMPO_Outputs[0];
+			double inputVoltage = CONSUM_SIMPO_Outputs[2];
+			double outputVoltage = CONSUM_SIMPO_Outputs[1];
 			
 			#region Outputs (Panel)
-			PanelOutsNormalCurrent = outPan_24V_OnDuty * uiCoef / twoCoef / oneCoef + Relays_OnDuty*coef;
+			PanelOutsNormalCurrent = outPan_24V_OnDuty * outputVoltage / inputVoltage / efficiency + Relays_OnDuty*relayCurrent;
 			PanelOutsFireCurrent = 0.012;
 			PanelOutsFireCurrent += (outPan_FireR_OnFire + outPan_FireP_OnFire + outPan_SND_OnFire + outPan_24V_OnFire);
-			PanelOutsFireCurrent = PanelOutsFireCurrent * uiCoef/twoCoef/oneCoef + Relays_OnFire*coef;
+			PanelOutsFireCurrent = PanelOutsFireCurrent * outputVoltage/inputVoltage/efficiency + Relays_OnFire*relayCurrent;
 			#endregion
 
 			MainWindow.AllDevices.BattDebugValues[pDebug].Name="========== SIMPO Outputs ==========";
