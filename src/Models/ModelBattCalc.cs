@@ -942,7 +942,7 @@ namespace LoopCalc.Models
 			double MinBatteryCapacity, BatteryCacityForPS72, AccumCap = 0.0;
 			int PS72Number = 0;
 			int BatteryNumber = 0;
-			double InputTempValue;
+			double PanelCapacityWoPS72;
 			int CalcResult;
 			double res;
 			double ConsumETotal, ConsumPTotal;
@@ -1128,7 +1128,7 @@ namespace LoopCalc.Models
 			MainWindow.AllDevices.BattDebugValues[pDebug].Value=ConsumETotal;
 			pDebug++;
 
-			InputTempValue = 0.0;
+			PanelCapacityWoPS72 = 0.0;
 			// Raises the backlight time to its minimum, after the SIMPO cap and before any
 			// capacity is computed.
 			if (this.time_OnDuty_Backlight<ModelHardware.BATTERY_MIN_DEF_MAXES[ModelHardware.BATTERY_ON_DUTY_BACKLIGHT, 0]) {
@@ -1151,18 +1151,18 @@ namespace LoopCalc.Models
 				MinBatteryCapacity = simpoConsIncrWOBacklight + ConsumPForBackLight + kpkConsumption;
 				MinBatteryCapacity *= enReq_14544;
 			} else {
-				InputTempValue = (this.time_OnDuty - time_OnDuty_Backlight )*ConsumP + this.time_OnDuty_Backlight*ConsumPNormalBackLight + time_OnFire*ConsumPTotal;
+				PanelCapacityWoPS72 = (this.time_OnDuty - time_OnDuty_Backlight )*ConsumP + this.time_OnDuty_Backlight*ConsumPNormalBackLight + time_OnFire*ConsumPTotal;
 				// Solves for how many power modules make one battery plus the modules cover the
 				// charge, each module adding 2 × capacity − 1.25 × its own draw. For example, with
 				// a need of 30 Ah × 1.25 = 37.5, a capacity of 17 and a draw of 2: (37.5 − 17) /
 				// (34 − 2.5) ≈ 0.65 gives 1 module. A result of zero or less gives no modules or a
 				// negative count, which is not clamped here.
-				res = (enReq_14544 * InputTempValue - battCapacity) / (2 * battCapacity - enReq_14544 * BatteryCacityForPS72);
+				res = (enReq_14544 * PanelCapacityWoPS72 - battCapacity) / (2 * battCapacity - enReq_14544 * BatteryCacityForPS72);
 				PS72Number = (int)Math.Ceiling(res);
 				if (PS72Number<res) {
 					PS72Number++;
 				}
-				MinBatteryCapacity = enReq_14544 * (InputTempValue + (PS72Number * BatteryCacityForPS72));
+				MinBatteryCapacity = enReq_14544 * (PanelCapacityWoPS72 + (PS72Number * BatteryCacityForPS72));
 				res = MinBatteryCapacity / battCapacity;
 				// This is the number of batteries beyond the first. Ceiling followed by the
 				// decrement yields the exact integer needed minus one. For example, 2.3 gives 3 −
@@ -1180,7 +1180,7 @@ namespace LoopCalc.Models
 			MainWindow.AllDevices.BattDebugValues[pDebug].Value=0.0;
 			pDebug++;
 			MainWindow.AllDevices.BattDebugValues[pDebug].Name="PanelMinBatteryCapacityWoPS72";
-			MainWindow.AllDevices.BattDebugValues[pDebug].Value=InputTempValue;
+			MainWindow.AllDevices.BattDebugValues[pDebug].Value=PanelCapacityWoPS72;
 			pDebug++;
 			MainWindow.AllDevices.BattDebugValues[pDebug].Name="BatteryCacityForPS72";
 			MainWindow.AllDevices.BattDebugValues[pDebug].Value=BatteryCacityForPS72;
@@ -1200,14 +1200,14 @@ namespace LoopCalc.Models
 
 			// The extender always uses the panel formula, with no backlight split, even on SIMPO
 			// where its currents are only the fixed extender draw.
-			double InputTempValue1 = this.time_OnDuty;
-			InputTempValue1 = InputTempValue1 * ConsumE + time_OnFire * ConsumETotal;
-			res = (enReq_14544 * InputTempValue1 - battCapacity) / (2 * battCapacity - enReq_14544 * BatteryCacityForPS72);
+			double ExtenderCapacityWoPS72 = this.time_OnDuty;
+			ExtenderCapacityWoPS72 = ExtenderCapacityWoPS72 * ConsumE + time_OnFire * ConsumETotal;
+			res = (enReq_14544 * ExtenderCapacityWoPS72 - battCapacity) / (2 * battCapacity - enReq_14544 * BatteryCacityForPS72);
 			int PS72Number1 = (int)Math.Ceiling(res);
 			if (PS72Number1<res) {
 				PS72Number1++;
 			}
-			double MinBatteryCapacity1 = enReq_14544 * (InputTempValue1 + (PS72Number1 * BatteryCacityForPS72));
+			double MinBatteryCapacity1 = enReq_14544 * (ExtenderCapacityWoPS72 + (PS72Number1 * BatteryCacityForPS72));
 			res = MinBatteryCapacity1 / battCapacity;
 			int BatteryNumber1 = (int)Math.Ceiling(res);
 			if (BatteryNumber1 >= res) {
@@ -1218,10 +1218,10 @@ namespace LoopCalc.Models
 			}
 			double AccumCap1 = (BatteryNumber1 + 1) * battCapacity;
 
-			MainWindow.AllDevices.AccumCap[0] = InputTempValue;
+			MainWindow.AllDevices.AccumCap[0] = PanelCapacityWoPS72;
 			MainWindow.AllDevices.AccumCapPS[0] = MinBatteryCapacity;
 			MainWindow.AllDevices.AccumCapPSx1[0] = BatteryCacityForPS72;
-			MainWindow.AllDevices.AccumCap[1] = InputTempValue1;
+			MainWindow.AllDevices.AccumCap[1] = ExtenderCapacityWoPS72;
 			MainWindow.AllDevices.AccumCapPS[1] = MinBatteryCapacity1;
 			MainWindow.AllDevices.AccumCapPSx1[1] = BatteryCacityForPS72;
 
@@ -1248,7 +1248,7 @@ namespace LoopCalc.Models
 			MainWindow.AllDevices.BattDebugValues[pDebug].Value=0.0;
 			pDebug++;
 			MainWindow.AllDevices.BattDebugValues[pDebug].Name="ExtenderMinBatteryCapacityWoPS72";
-			MainWindow.AllDevices.BattDebugValues[pDebug].Value=InputTempValue1;
+			MainWindow.AllDevices.BattDebugValues[pDebug].Value=ExtenderCapacityWoPS72;
 			pDebug++;
 			MainWindow.AllDevices.BattDebugValues[pDebug].Name="BatteryCacityForPS72";
 			MainWindow.AllDevices.BattDebugValues[pDebug].Value=BatteryCacityForPS72;
