@@ -77,7 +77,7 @@ namespace LoopCalc.Models
         /// Returns fontDesired if an installed family has exactly that name, otherwise
         /// fontReserved. The name match is exact and case-sensitive.
         /// </summary>
-        private string fontExists(string fontDesired, string fontReserved)
+        private string installedFont(string fontDesired, string fontReserved)
         {
             var name = fontReserved;
 
@@ -156,7 +156,7 @@ namespace LoopCalc.Models
             // The logo font falls back to Arial when Arial Black is not installed. The result
             // decides the header spacing below.
             string nameFont = "Arial Black";
-            var checker = fontExists(nameFont,"Arial");
+            var logoFont = installedFont(nameFont,"Arial");
             
 
             var column = tableHead.AddColumn("3.6cm");
@@ -173,7 +173,7 @@ namespace LoopCalc.Models
             row.Borders.Visible = false;
             // Inserting first column with fixed width 3.6 cm
             row.Cells[0].AddParagraph("TORTABEX");
-            row.Cells[0].Format.Font.Name = checker;
+            row.Cells[0].Format.Font.Name = logoFont;
             row.Cells[0].Format.Font.Size = 20;
             row.Cells[0].Format.Font.Bold = true;
             row.Cells[0].Format.Borders.DistanceFromTop = 0;
@@ -189,7 +189,7 @@ namespace LoopCalc.Models
                 // The offsets and widths below differ by font, to keep the title text lined up
                 // with the logo. The fallback widths sum to 3.2 + 9 + 6 = 18.2 cm, against 18.1 cm
                 // with Arial Black.
-                if (checker == nameFont)
+                if (logoFont == nameFont)
                 {
                     row.Cells[1].Format.Borders.DistanceFromTop = 6.5;
                     row.Cells[2].Format.Borders.DistanceFromTop = 12;
