@@ -165,7 +165,7 @@ namespace LoopCalc.Models
 	}
 
 	/// <summary>
-	/// Imported by MainWindow.8.xaml.cs; it holds no members.
+	/// Imported by MainWindow.LoadAndExport.xaml.cs; it holds no members.
 	/// </summary>
 	public static class GlobalVariables
 	{
