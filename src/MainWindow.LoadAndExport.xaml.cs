@@ -159,22 +159,22 @@ namespace LoopCalc
                             AllDevices.CounterModules[i, j] = int.Parse(ObjViewModelLoopCalc.displayModuleCounter[i][j]);
                         }
 
-                        // Columns HTBORDER and 19 also feed CounterWEA at j - HTBORDER. The module
+                        // Columns InputsNum.mpsu (18) and 19 also feed CounterWEA at j - 18. The module
                         // count for these columns then has that loop's CounterDevPerWEA value
                         // added, so the devices-per-WEA loop must run before this one.
-                        if (j == HTBORDER || j == 19) // special row
+                        if (j == (int)InputsNum.mpsu || j == 19) // special row
                         {
                             if (ObjViewModelLoopCalc.displayModuleCounter[i][j] == "")
                             {
-                                AllDevices.CounterWEA[i, j - HTBORDER] = 0;
+                                AllDevices.CounterWEA[i, j - (int)InputsNum.mpsu] = 0;
                                 ObjViewModelLoopCalc.displayModuleCounter[i][j] = "0";
                             }
                             else
                             {
-                                AllDevices.CounterWEA[i, j - HTBORDER] = int.Parse(ObjViewModelLoopCalc.displayModuleCounter[i][j]);
+                                AllDevices.CounterWEA[i, j - (int)InputsNum.mpsu] = int.Parse(ObjViewModelLoopCalc.displayModuleCounter[i][j]);
                             }
 
-                            AllDevices.CounterModules[i, j] += AllDevices.CounterDevPerWEA[i, j - HTBORDER];
+                            AllDevices.CounterModules[i, j] += AllDevices.CounterDevPerWEA[i, j - (int)InputsNum.mpsu];
                         }
                     }
                 }

@@ -10,6 +10,7 @@ using System.Diagnostics;
 using Newtonsoft.Json;
 using System.Windows.Media;
 using System.Windows.Threading;
+using LoopCalc.Models;
 
 
 using System.Reflection;
@@ -499,9 +500,9 @@ namespace LoopCalc
 			set
 			{
 				{
-					// Copies only the first HTRIGHT entries, so value must hold at least HTRIGHT
+					// Copies only the first Peripheries.Number entries, so value must hold at least that many
 					// items. Later columns keep their old values.
-					for (int i = 0; i < HTRIGHT; i++)								//all but last Periphery column, AKKU, Battery
+					for (int i = 0; i < (int)ModelPeriphery.Peripheries.Number; i++)								//all but last Periphery column, AKKU, Battery
 					{
 						string displayPeripheryCounterStr = value[i].Replace(OTHER_DECIMAL_SEPARATOR_STR, OS_DECIMAL_SEPARATOR_STR);
 						ObjViewModelBattery._displayPeripheryCounter[i] = displayPeripheryCounterStr;
@@ -801,8 +802,8 @@ namespace LoopCalc
 		{
 			for (int i = 0; i < arr.Length; i++)
 			{
-				// Index 8 and HTLEFT are never highlighted, whatever they contain.
-				if (arr[i] != ZERO_INT_FORMAT && arr[i] != ZERO_DOUBLE_FORMAT && arr[i] != ZERO_CROSS_FORMAT && i != 8 && i != HTLEFT)
+				// The fire relay and redundant network entries are never highlighted, whatever they contain.
+				if (arr[i] != ZERO_INT_FORMAT && arr[i] != ZERO_DOUBLE_FORMAT && arr[i] != ZERO_CROSS_FORMAT && i != (int)ModelPeriphery.Peripheries.Fire_Relay && i != (int)ModelPeriphery.Peripheries.Redundant_Network)
 				{
 					frgArr[i] = colorFrgActTxtb;
 					bkgArr[i] = colorBkgActTxtb;
