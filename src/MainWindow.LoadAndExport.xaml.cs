@@ -217,7 +217,7 @@ namespace LoopCalc
                     // display cell is read per pair, so the display row has 12 cells covering
                     // columns 0 to 23 here.
                     for (int j = 0; j < 24; j += 2)
-                        if (AllDevices.ToneType[i] == 27)
+                        if (AllDevices.ToneType[i] == (int)ModelSounder.ToneTypes.Pulses)
                         {
                             if (ObjViewModelLoopCalc.displaySounderCounter[i][counter] == "")
                             {
@@ -402,7 +402,7 @@ namespace LoopCalc
                     ObjViewModelLoopCalc.displayAllDevicesCount[i] = AllDevices.CountAllDevices[i].ToString();
 
                     // A loop with 250 or more devices in total is shown in the error colour.
-                    if (AllDevices.CountAllDevices[i] >= 250)
+                    if (AllDevices.CountAllDevices[i] >= ModelHardware.DevNumb)
                         colorFrgAllDevicesLbl[i] = colorFrgError;
                     else
                         colorFrgAllDevicesLbl[i] = colorFrgActBtn;

@@ -183,7 +183,7 @@ namespace LoopCalc
 					// while SCROLL_PAGE_LOOPS is a multiple of 350. Clamping to Max_H_offset stops
 					// the animation only if Max_H_offset is itself a multiple of 350; otherwise
 					// the timer keeps ticking at the edge.
-					if (Math.Abs(counter) % 350 == 0)
+					if (Math.Abs(counter) % SCROLL_PAGE_LOOPS == 0)
 					{
 						dt.Stop();
 						// Unhooking the handler lets the timer and its closure be released. A new
@@ -588,7 +588,7 @@ namespace LoopCalc
 				ScrollLoopsPage = ((int)ScrollLoopsPage_dblCalc / SCROLL_PAGE_LOOPS) + 1;						//move to page needed											
 				MakeArrowsTooltips(ScrollLoopsPage);
 
-				if (ScrollViewerLoops.HorizontalOffset < 350 && ScrollLoopsPage == 1)
+				if (ScrollViewerLoops.HorizontalOffset < SCROLL_PAGE_LOOPS && ScrollLoopsPage == 1)
 				{
 					LeftScrollArrow.Opacity = 0.25;
 					RightScrollArrow.Opacity = 1;
@@ -760,7 +760,7 @@ namespace LoopCalc
 			{
 				// Tone type 27 is shown in bold and every other value in light weight. arrTT must
 				// be at least as long as fw.
-				if (arrTT[i] == 27.ToString())
+				if (arrTT[i] == ((int)ModelSounder.ToneTypes.Pulses).ToString())
 				{ fw[i] = fontWeightThick; }
 				else
 				{ fw[i] = fontWeightLight; }

@@ -76,7 +76,7 @@ namespace LoopCalc {
                     for(int k = 0; k < 22; k++) tmpArray[AllDevices.LoopChoosen][k] = ObjViewModelLoopCalc.displayModuleCounter[AllDevices.LoopChoosen][k];
                     DisplayModuleCounter = tmpArray;
 
-                    ObjModelLoopCalc.Calculate(AllDevices.LoopChoosen, AllDevices.LoopChoosenOut, 1, ObjViewModelLoopCalc._displayCsRcCalcStarter[AllDevices.LoopChoosenOut]);
+                    ObjModelLoopCalc.Calculate(AllDevices.LoopChoosen, AllDevices.LoopChoosenOut, ViewModelLoopCalc.INPUT_MODULES, ObjViewModelLoopCalc._displayCsRcCalcStarter[AllDevices.LoopChoosenOut]);
                     DisplayCalcResults(AllDevices.LoopChoosen, AllDevices.LoopChoosenOut);
                 }
                 ChbBOSEC.SetValue(IsEnabledProperty, true);
@@ -106,7 +106,7 @@ namespace LoopCalc {
                     for(int k = 0; k < 22; k++) tmpArray[AllDevices.LoopChoosen][k] = ObjViewModelLoopCalc.displayModuleCounter[AllDevices.LoopChoosen][k];
                     DisplayModuleCounter = tmpArray;
 
-                    ObjModelLoopCalc.Calculate(AllDevices.LoopChoosen, AllDevices.LoopChoosenOut, 1, ObjViewModelLoopCalc._displayCsRcCalcStarter[AllDevices.LoopChoosenOut]);
+                    ObjModelLoopCalc.Calculate(AllDevices.LoopChoosen, AllDevices.LoopChoosenOut, ViewModelLoopCalc.INPUT_MODULES, ObjViewModelLoopCalc._displayCsRcCalcStarter[AllDevices.LoopChoosenOut]);
                     DisplayCalcResults(AllDevices.LoopChoosen, AllDevices.LoopChoosenOut);
                 }
                 radbtnPrev = panel_iRIS4;
@@ -135,7 +135,7 @@ namespace LoopCalc {
                     for(int k = 0; k < 22; k++) tmpArray[AllDevices.LoopChoosen][k] = ObjViewModelLoopCalc.displayModuleCounter[AllDevices.LoopChoosen][k];
                     DisplayModuleCounter = tmpArray;
 
-                    ObjModelLoopCalc.Calculate(AllDevices.LoopChoosen, AllDevices.LoopChoosenOut, 1, ObjViewModelLoopCalc._displayCsRcCalcStarter[AllDevices.LoopChoosenOut]);
+                    ObjModelLoopCalc.Calculate(AllDevices.LoopChoosen, AllDevices.LoopChoosenOut, ViewModelLoopCalc.INPUT_MODULES, ObjViewModelLoopCalc._displayCsRcCalcStarter[AllDevices.LoopChoosenOut]);
                     DisplayCalcResults(AllDevices.LoopChoosen, AllDevices.LoopChoosenOut);
                 }
                 radbtnPrev = panel_SIMPO;
@@ -460,19 +460,19 @@ namespace LoopCalc {
                 ObjViewModelLoopCalc._displayImgToggleWindow = "/Images/collapse_window";
                 DisplayImgToggleWindow = ObjViewModelLoopCalc._displayImgToggleWindow;
 
-                // Picks the calculation mode from the input number: below 2 gives 4, otherwise 5;
-                // if it is not a valid int both stay -1.
-                int _tempHamenuIndex = -1;
-                int _displayInputNr = -1;
+                // Picks the calculation input from the input number: below 2 gives INPUT_CROSSSECTION,
+                // otherwise INPUT_LOOPLENGTH; if it is not a valid int both stay -1.
+                int inputIndex = -1;
+                int inputNr = -1;
                 if(ModelHardware.IsValidInt(ObjViewModelLoopCalc._displayInputNr)) {
-                    _displayInputNr = int.Parse(ObjViewModelLoopCalc._displayInputNr);
-                    _tempHamenuIndex = _displayInputNr < 2 ? 4 : 5;
+                    inputNr = int.Parse(ObjViewModelLoopCalc._displayInputNr);
+                    inputIndex = inputNr < 2 ? ViewModelLoopCalc.INPUT_CROSSSECTION : ViewModelLoopCalc.INPUT_LOOPLENGTH;
                 }
 
                 // Recalculates all eight loops and the battery, since the expanded layout shows
                 // every loop at once.
                 for(int i = 0; i < 8; i++) {
-                    ObjModelLoopCalc.Calculate(i, i, _tempHamenuIndex, _displayInputNr.ToString());
+                    ObjModelLoopCalc.Calculate(i, i, inputIndex, inputNr.ToString());
                     DisplayCalcResults(i, i);
                     ObjModelBattCalc.Calculate();
                     DisplayCalcResults(i, i);
