@@ -960,8 +960,7 @@ namespace LoopCalc
         {
             get
             {
-                object[] tempObj = buttonTitles;
-                return tempObj;
+                return buttonTitles;
             }
         }
         /// <summary>

@@ -298,9 +298,9 @@ namespace LoopCalc
             }
             // These slots get their own zero text. The DetWEACounter slot starts at 27, the same
             // value the constructor uses.
-            TabsTextPrev[(int)AllDevices.MiscIndex.WirePolyIndex] = ZERO_CROSS_FORMAT;
-            TabsTextPrev[(int)AllDevices.MiscIndex.DetWEACounterIndex] = 27.ToString();
-            TabsTextPrev[(int)AllDevices.MiscIndex.AccumCapacityIndex] = ZERO_DOUBLE_FORMAT;
+            TabsTextPrev[AllDevices.MiscIndex.WirePolyIndex] = ZERO_CROSS_FORMAT;
+            TabsTextPrev[AllDevices.MiscIndex.DetWEACounterIndex] = 27.ToString();
+            TabsTextPrev[AllDevices.MiscIndex.AccumCapacityIndex] = ZERO_DOUBLE_FORMAT;
             DisplayLoopChoosen = ObjViewModelBattery.displayLoopChoosen;
             for (int tab7 = 0; tab7 < 8; tab7++)
                 DisplayCountersSumForLoop[tab7] = ObjViewModelBattery.displayCountersSumForLoop[tab7];
@@ -351,7 +351,7 @@ namespace LoopCalc
             // The loop calculation runs first, then the battery calculation, which builds on its
             // results. The results are redrawn after each. -1 is passed where no specific input
             // triggers the calculation.
-            ObjModelLoopCalc.Calculate((int)AllDevices.LoopChoosen, (int)AllDevices.LoopChoosenOut, -1, ((int)-1).ToString());
+            ObjModelLoopCalc.Calculate(AllDevices.LoopChoosen, AllDevices.LoopChoosenOut, -1, (-1).ToString());
             DisplayCalcResults(AllDevices.LoopChoosen, AllDevices.LoopChoosenOut);
             ObjModelBattCalc.Calculate();
             DisplayCalcResults(AllDevices.LoopChoosen, AllDevices.LoopChoosenOut);

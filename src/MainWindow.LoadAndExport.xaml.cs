@@ -443,8 +443,7 @@ namespace LoopCalc
                 // hold at least three entries.
                 for (int i = 0; i < 3; i++)
                 {
-                    string temp = value[i].Replace(OTHER_DECIMAL_SEPARATOR_STR, OS_DECIMAL_SEPARATOR_STR);
-                    ObjViewModelBattery.displayInputsBattery[i] = temp;
+                    ObjViewModelBattery.displayInputsBattery[i] = value[i].Replace(OTHER_DECIMAL_SEPARATOR_STR, OS_DECIMAL_SEPARATOR_STR);
                 }
                 OnPropertyChanged("DisplayInputsBattery");
             }
@@ -565,8 +564,7 @@ namespace LoopCalc
             get { return ObjViewModelBattery._displayRealBacklight; }
             set
             {
-                string temp = value.Replace(OTHER_DECIMAL_SEPARATOR_STR, OS_DECIMAL_SEPARATOR_STR);
-                ObjViewModelBattery._displayRealBacklight = temp;
+                ObjViewModelBattery._displayRealBacklight = value.Replace(OTHER_DECIMAL_SEPARATOR_STR, OS_DECIMAL_SEPARATOR_STR);
                 OnPropertyChanged("DisplayRealBacklight");
             }
         }

@@ -504,8 +504,7 @@ namespace LoopCalc
 					// items. Later columns keep their old values.
 					for (int i = 0; i < (int)ModelPeriphery.Peripheries.Number; i++)								//all but last Periphery column, AKKU, Battery
 					{
-						string displayPeripheryCounterStr = value[i].Replace(OTHER_DECIMAL_SEPARATOR_STR, OS_DECIMAL_SEPARATOR_STR);
-						ObjViewModelBattery._displayPeripheryCounter[i] = displayPeripheryCounterStr;
+						ObjViewModelBattery._displayPeripheryCounter[i] = value[i].Replace(OTHER_DECIMAL_SEPARATOR_STR, OS_DECIMAL_SEPARATOR_STR);
 					}
 
 					OnPropertyChanged("DisplayPeripheryCounter");

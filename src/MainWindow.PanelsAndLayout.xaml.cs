@@ -364,13 +364,13 @@ namespace LoopCalc {
             var mP = WindowHelpers.GetCursorPosition();
             int currScreen = WindowHelpers.CurrentScreenIndex((int)mP.X, (int)mP.Y);
             var currentScreen = WindowHelpers.ScreenRealRes(WindowHelpers.CurrentScreenName((int)mP.X, (int)mP.Y));
-            mP = (Point)currentScreen;
+            mP = currentScreen;
             currScreenW = mP.X;
             currScreenH = mP.Y;
 
             int primScreenIndex = WindowHelpers.CurrentScreenIndex(0, 0);
             var primaryScreen = WindowHelpers.ScreenRealRes(WindowHelpers.CurrentScreenName(0, 0));
-            mP = (Point)primaryScreen;
+            mP = primaryScreen;
             primScreenW = mP.X;
             primScreenH = mP.Y;
 

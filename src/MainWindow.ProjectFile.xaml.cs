@@ -72,8 +72,7 @@ namespace LoopCalc
                 string json = File.ReadAllText(filename);
                 // Returns null for an empty file or one holding just "null"; members missing from
                 // the file stay null.
-                UserData returnUserData = JsonConvert.DeserializeObject<UserData>(json, jss);
-                return returnUserData;
+                return JsonConvert.DeserializeObject<UserData>(json, jss);
             }
 
         }
