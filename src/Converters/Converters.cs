@@ -566,8 +566,7 @@ namespace LoopCalc.Converters
         System.Globalization.CultureInfo culture)
         {
             // ConvertBack returns one null per target, so nothing is taken from the edited text.
-            object[] a=new string[targetTypes.Length];
-            return a;
+            return new string[targetTypes.Length];
         }
     }
     /// <summary>
@@ -623,8 +622,7 @@ namespace LoopCalc.Converters
         System.Globalization.CultureInfo culture)
         {
             // As in GetFrom1DimArrStr, this returns one null per target.
-            object[] a=new string[targetTypes.Length];
-            return a;
+            return new string[targetTypes.Length];
         }
     }
 }

@@ -66,9 +66,7 @@ namespace LoopCalc.Converters
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
         {
             // Each element is null, so the sources receive null for every target.
-            var colorValues = new Brushes[targetTypes.Length];
-
-            return colorValues;
+            return new Brushes[targetTypes.Length];
         }
         #endregion
     }

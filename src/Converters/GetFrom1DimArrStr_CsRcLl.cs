@@ -69,8 +69,7 @@ namespace LoopCalc.Converters
             }
 
             // Returned as object[] by array covariance. The elements remain strings.
-            object[] bValues = stringValues;
-            return bValues;
+            return stringValues;
         }
         #endregion
     }

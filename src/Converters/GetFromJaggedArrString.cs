@@ -44,8 +44,7 @@ namespace LoopCalc.Converters
         public object[] ConvertBack(object value, Type[] targetTypes, object parameter, System.Globalization.CultureInfo culture)
         {
             // Return sink values
-            object[] sinkValues = new string[targetTypes.Length];
-            return sinkValues;
+            return new string[targetTypes.Length];
         }
         #endregion
     }
