@@ -276,11 +276,11 @@ namespace LoopCalc
 
             // Eight slots, one per loop, matching the 8-element brush arrays created in the
             // constructor.
-            for (int tab25 = 0; tab25 < 8; tab25++)
+            for (int i = 0; i < 8; i++)
             {
-                colorFrgConsumption[tab25] = colorFrgConsumptionLbl;
-                colorFrgAllDevicesLbl[tab25] = colorFrgActBtn;
-                colorBkgAllDevicesLbl[tab25] = colorBkgActLbl;
+                colorFrgConsumption[i] = colorFrgConsumptionLbl;
+                colorFrgAllDevicesLbl[i] = colorFrgActBtn;
+                colorBkgAllDevicesLbl[i] = colorBkgActLbl;
             }
             _colorFrgConsumptionTotalPan = colorFrgConsumptionLbl;
             _colorFrgConsumptionTotalExt = colorFrgConsumptionLbl;
@@ -302,17 +302,17 @@ namespace LoopCalc
             TabsTextPrev[AllDevices.MiscIndex.DetWEACounterIndex] = 27.ToString();
             TabsTextPrev[AllDevices.MiscIndex.AccumCapacityIndex] = ZERO_DOUBLE_FORMAT;
             DisplayLoopChoosen = ObjViewModelBattery.displayLoopChoosen;
-            for (int tab7 = 0; tab7 < 8; tab7++)
-                DisplayCountersSumForLoop[tab7] = ObjViewModelBattery.displayCountersSumForLoop[tab7];
-            for (int tab9 = 0; tab9 < 11; tab9++)
+            for (int i = 0; i < 8; i++)
+                DisplayCountersSumForLoop[i] = ObjViewModelBattery.displayCountersSumForLoop[i];
+            for (int i = 0; i < 11; i++)
             {
-                ForegroundColorPer[tab9] = ObjViewModelBattery.foregroundColorPer[tab9];
-                BackgroundColorPer[tab9] = ObjViewModelBattery.backgroundColorPer[tab9];
+                ForegroundColorPer[i] = ObjViewModelBattery.foregroundColorPer[i];
+                BackgroundColorPer[i] = ObjViewModelBattery.backgroundColorPer[i];
             }
-            for (int tab11 = 0; tab11 < 3; tab11++)
+            for (int i = 0; i < 3; i++)
             {
-                ForegroundColorBat[tab11] = ObjViewModelBattery.foregroundColorBat[tab11];
-                BackgroundColorBat[tab11] = ObjViewModelBattery.backgroundColorBat[tab11];
+                ForegroundColorBat[i] = ObjViewModelBattery.foregroundColorBat[i];
+                BackgroundColorBat[i] = ObjViewModelBattery.backgroundColorBat[i];
             }
             DisplayPeripheryCounter = ObjViewModelBattery._displayPeripheryCounter;
             ExplicitPerTooltipVisibility = ObjViewModelBattery._explicitPerTooltipVisibility;
@@ -327,10 +327,10 @@ namespace LoopCalc
             DisplayMaxDevPerWEA = ObjViewModelBattery._displayMaxDevPerWEA;
             DisplayDevPerWEACounter = ObjViewModelBattery._displayDevPerWEACounter;
             ExplicitDevPerWEAVisibility = ObjViewModelBattery._visibilityDevPerWEA;
-            for (int tab35 = 0; tab35 < ObjViewModelBattery._foreColorDevPerWEA.Length; tab35++)
+            for (int i = 0; i < ObjViewModelBattery._foreColorDevPerWEA.Length; i++)
             {
-                ForeColorDevPerWEA[tab35] = ObjViewModelBattery._foreColorDevPerWEA[tab35];
-                BackColorDevPerWEA[tab35] = ObjViewModelBattery._backColorDevPerWEA[tab35];
+                ForeColorDevPerWEA[i] = ObjViewModelBattery._foreColorDevPerWEA[i];
+                BackColorDevPerWEA[i] = ObjViewModelBattery._backColorDevPerWEA[i];
             }
             DisplayAccumCap = ObjViewModelBattery._displayAccumCap;
             DisplayAccumCapPS = ObjViewModelBattery._displayAccumCapPS;

@@ -658,11 +658,11 @@ namespace LoopCalc
 			{ return; }
 			//---------------------------------------------------------------------------------------------
 
-			var userInputs = System.Diagnostics.FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location);
+			var versionInfo = System.Diagnostics.FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location);
 			
-			var UserData = new UserData																					// create object for serialize
+			var userData = new UserData																					// create object for serialize
 			{
-				Title = userInputs.ProductName.ToString(),
+				Title = versionInfo.ProductName.ToString(),
 				Version = _displayProjVersion,																			// aka _displayProjVersion - csv compatibility
 				Panel = LblPanel.Content.ToString(),
 
@@ -686,26 +686,26 @@ namespace LoopCalc
 			};
 
 			// serialize into object
-			UserData.Det = DisplayDetectorCounter;
-			UserData.Mod = DisplayModuleCounter;
-			UserData.Acc = DisplayAccessoryCounter;
-			UserData.Snd = DisplaySounderCounter;
+			userData.Det = DisplayDetectorCounter;
+			userData.Mod = DisplayModuleCounter;
+			userData.Acc = DisplayAccessoryCounter;
+			userData.Snd = DisplaySounderCounter;
 
-			UserData.TT = DisplayToneType;
-			UserData.CS = DisplayCrossSecInput;
-			UserData.Rc = DisplayRc;
-			UserData.LL = DisplayLoopLenInput;
+			userData.TT = DisplayToneType;
+			userData.CS = DisplayCrossSecInput;
+			userData.Rc = DisplayRc;
+			userData.LL = DisplayLoopLenInput;
 
-			UserData.Per = DisplayPeripheryCounter;
+			userData.Per = DisplayPeripheryCounter;
 
-			UserData.Bat = DisplayInputsBattery;
-			UserData.CapAh = DisplayAccumCapacity;
-			UserData.MaxWEA = DisplayMaxWEA;
-			UserData.MaxDPW = DisplayMaxDevPerWEA;
-			UserData.DPW = DisplayDevPerWEACounter;
+			userData.Bat = DisplayInputsBattery;
+			userData.CapAh = DisplayAccumCapacity;
+			userData.MaxWEA = DisplayMaxWEA;
+			userData.MaxDPW = DisplayMaxDevPerWEA;
+			userData.DPW = DisplayDevPerWEACounter;
 
 			JsonConfigFile obj = new JsonConfigFile();
-			obj.Save(dlg.FileName, UserData);
+			obj.Save(dlg.FileName, userData);
 
 			// Success is judged only by the file existing. An earlier file with the same name
 			// would also pass this check.

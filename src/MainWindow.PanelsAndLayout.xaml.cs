@@ -405,9 +405,9 @@ namespace LoopCalc {
 
             if(mainWinExpanded) {
                 resizeMainWin();
-                // Row 1 height is kept in h1 before being collapsed to 0, so the collapsed layout
+                // Row 1 height is kept in row1Height before being collapsed to 0, so the collapsed layout
                 // can restore it.
-                h1 = Row1.ActualHeight;
+                row1Height = Row1.ActualHeight;
                 Row1.Height = new GridLength(0);
 
                 UserContent1.SetValue(Grid.HorizontalAlignmentProperty, HorizontalAlignment.Stretch);
@@ -508,7 +508,7 @@ namespace LoopCalc {
                 DisplayConsumptionLabels = lblConsumptionVisibility;
 
                 // Restores the row 1 height saved when expanding.
-                Row1.Height = new GridLength(h1);
+                Row1.Height = new GridLength(row1Height);
 
                 UserContent1.SetValue(Grid.RowProperty, 1);
                 UserContent1.SetValue(Grid.RowSpanProperty, 2);

@@ -240,7 +240,7 @@ namespace LoopCalc
         Label lbl2 = new Label();
         Label lbl3 = new Label();
 
-        double h1;
+        double row1Height;
 
         bool loopsTimerTicking = false;
 
