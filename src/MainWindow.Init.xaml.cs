@@ -304,7 +304,7 @@ namespace LoopCalc
             DisplayLoopChoosen = ObjViewModelBattery.displayLoopChoosen;
             for (int i = 0; i < 8; i++)
                 DisplayCountersSumForLoop[i] = ObjViewModelBattery.displayCountersSumForLoop[i];
-            for (int i = 0; i < 11; i++)
+            for (int i = 0; i < (int)ModelPeriphery.Peripheries.Number; i++)
             {
                 ForegroundColorPer[i] = ObjViewModelBattery.foregroundColorPer[i];
                 BackgroundColorPer[i] = ObjViewModelBattery.backgroundColorPer[i];
