@@ -583,8 +583,8 @@ namespace LoopCalc
 				// Integer division comes first, so loops 0–3 give 0 and loops 4–7 give 1 times
 				// SCROLL_PAGE_LOOPS; loop 8 gives 2. The page number is then 1-based. For example,
 				// lastRealLoopBtn 5 gives page 2.
-				double ScrollLoopsPage_dblCalc = lastRealLoopBtn / 4 * SCROLL_PAGE_LOOPS;
-				ScrollLoopsPage = ((int)ScrollLoopsPage_dblCalc / SCROLL_PAGE_LOOPS) + 1;						//move to page needed											
+				double H_offset = lastRealLoopBtn / 4 * SCROLL_PAGE_LOOPS;
+				ScrollLoopsPage = ((int)H_offset / SCROLL_PAGE_LOOPS) + 1;						//move to page needed											
 				MakeArrowsTooltips(ScrollLoopsPage);
 
 				if (ScrollViewerLoops.HorizontalOffset < SCROLL_PAGE_LOOPS && ScrollLoopsPage == 1)

@@ -358,16 +358,16 @@ namespace LoopCalc
         {
             // The eight passes cover loops 1 to 8 in order; each total is the sum of the four
             // device counts for that loop.
-            for (int i2 = 0; i2 < 8; i2++)
+            for (int i = 0; i < 8; i++)
             {
-                ObjViewModelBattery.displayCountersSumForLoop[i2] = (AllDevices.CountDetectors[i2] +
-                                                                     AllDevices.CountModules[i2] +
-                                                                     AllDevices.CountAccessories[i2] +
-                                                                     AllDevices.CountSounders[i2]).ToString();
+                ObjViewModelBattery.displayCountersSumForLoop[i] = (AllDevices.CountDetectors[i] +
+                                                                     AllDevices.CountModules[i] +
+                                                                     AllDevices.CountAccessories[i] +
+                                                                     AllDevices.CountSounders[i]).ToString();
 
                 // The count string was just built from an int sum, so int.Parse always succeeds
                 // here; a loop's controller is shown only when it holds at least one device.
-                ObjViewModelBattery.displayLoopControllers[i2] = int.Parse(ObjViewModelBattery.displayCountersSumForLoop[i2]) > 0; // loop0 is loop1
+                ObjViewModelBattery.displayLoopControllers[i] = int.Parse(ObjViewModelBattery.displayCountersSumForLoop[i]) > 0; // loop0 is loop1
             }
             DisplayCountersSumForLoop = ObjViewModelBattery.displayCountersSumForLoop;
             DisplayLoopControllers = ObjViewModelBattery.displayLoopControllers;
