@@ -166,11 +166,11 @@ namespace LoopCalc
                     ForegroundConsumptionLblTotalExt = _colorFrgConsumptionTotalExt;
                 }
                 // Fill red background (error) of tab headers in battery section.
-                ObjViewModelBattery._displayLoopCalcError[loopIns] = ((int)ModelLoopCalc.CalcResults[loopIns] == 0) ? Brushes.Transparent : Brushes.Red;
+                ObjViewModelBattery._displayLoopCalcError[loopIns] = (ModelLoopCalc.CalcResults[loopIns] == ModelHardware.AllCalcResults.NO_ERROR) ? Brushes.Transparent : Brushes.Red;
                 DisplayLoopCalcError = ObjViewModelBattery._displayLoopCalcError;
 
                 // Change font and background colors of Loop Length txtbox
-                if ((AllDevices.LoopLenInput[loopIns] == 0) || ((int)ModelLoopCalc.CalcResults[loopIns] != 0))
+                if ((AllDevices.LoopLenInput[loopIns] == 0) || (ModelLoopCalc.CalcResults[loopIns] != ModelHardware.AllCalcResults.NO_ERROR))
                 {
                     if (ModelLoopCalc.CalcResults[loopIns] == ModelHardware.AllCalcResults.ERROR_ALL_CS_ABOVE_MAX || ModelLoopCalc.CalcResults[loopIns] == ModelHardware.AllCalcResults.ERROR_ALL_CS_BELOW_MIN)
                     {
@@ -202,7 +202,7 @@ namespace LoopCalc
                 // Change font and background colors of CS and/or Rc txtbox
                 if (ObjViewModelLoopCalc._displayCsRcCalcStarter[loopIns] == 0.ToString())                  // calculation started with crossSec
                 {
-                    if (ModelHardware.IsValidDouble(ObjViewModelLoopCalc.displayCrossSecInput[loopIns]) && ((int)ModelLoopCalc.CalcResults[loopIns] == 0))             // valid double and no error
+                    if (ModelHardware.IsValidDouble(ObjViewModelLoopCalc.displayCrossSecInput[loopIns]) && (ModelLoopCalc.CalcResults[loopIns] == ModelHardware.AllCalcResults.NO_ERROR))             // valid double and no error
                     {
                         // Only inputs from 0.05 to 2.5 inclusive count as active. For example,
                         // 0.04 or 3.0 falls through to the focus or pass colouring below.
@@ -256,7 +256,7 @@ namespace LoopCalc
                 }
                 else if (ObjViewModelLoopCalc._displayCsRcCalcStarter[loopIns] == 1.ToString())         // calculation started with Rc
                 {
-                    if ((int)ModelLoopCalc.CalcResults[loopIns] == 0)             // valid double and no error
+                    if (ModelLoopCalc.CalcResults[loopIns] == ModelHardware.AllCalcResults.NO_ERROR)             // valid double and no error
                     {
                         if (ModelHardware.IsValidDouble(ObjViewModelLoopCalc.displayRc[loopIns]))                      // Rc valid
                         {
@@ -918,7 +918,7 @@ namespace LoopCalc
         {
             ModelHardware.ValidateOperand(loopNr, sValue);
 
-            if ((int)ModelLoopCalc.CalcResults[loopNr] != 0)         // if error, than Detector window stays open
+            if (ModelLoopCalc.CalcResults[loopNr] != ModelHardware.AllCalcResults.NO_ERROR)         // if error, than Detector window stays open
             {
                 return false;
             }
