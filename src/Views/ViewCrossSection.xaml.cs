@@ -3,7 +3,7 @@ using System.Windows.Controls;
 
 namespace LoopCalc.Views {
     /// <summary>
-    /// Interakční logika pro ViewCrossSections.xaml
+    /// Interakční logika pro ViewCrossSection.xaml
     /// </summary>
     public partial class ViewCrossSection : UserControl {
 
