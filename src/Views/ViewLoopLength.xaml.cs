@@ -184,8 +184,8 @@ namespace LoopCalc.Views
                 RoutedEvent = routedEvent
             };
 
-            int iterator = (sender as TextBox).CaretIndex;
-            processInput(sender, e1, ref iterator);
+            int caretIndex = (sender as TextBox).CaretIndex;
+            processInput(sender, e1, ref caretIndex);
 
             //focus input field
             if ((sender as TextBox).Background != colorBkgActTxtb)
@@ -267,7 +267,7 @@ namespace LoopCalc.Views
         // -----------------------------------------------------------
         // prevent forbidden key input and valid inputs (main part)              
         // -----------------------------------------------------------
-        private void processInput(object sender, KeyEventArgs e, ref int iterator)
+        private void processInput(object sender, KeyEventArgs e, ref int caretIndex)
         {
             string checkStr = (sender as TextBox).Text;
             checkStr = checkStr.Replace(OTHER_DECIMAL_SEPARATOR_STR, OS_DECIMAL_SEPARATOR_STR);
@@ -318,7 +318,7 @@ namespace LoopCalc.Views
                     if (checkStr.Length == 1 && checkStr == OS_DECIMAL_SEPARATOR_STR)
                     {
                         (sender as TextBox).Text = "0" + OS_DECIMAL_SEPARATOR_STR;
-                        iterator += 1;
+                        caretIndex += 1;
                     }
                     else
                     {
@@ -481,9 +481,9 @@ namespace LoopCalc.Views
         // ----------------------------------------------
         private void TbxKeyUp(object sender, KeyEventArgs e)
         {
-            int iterator = (sender as TextBox).CaretIndex;
-            processInput(sender, e, ref iterator);
-            (sender as TextBox).CaretIndex = iterator;
+            int caretIndex = (sender as TextBox).CaretIndex;
+            processInput(sender, e, ref caretIndex);
+            (sender as TextBox).CaretIndex = caretIndex;
         }
 
     }
