@@ -282,7 +282,7 @@ namespace LoopCalc.Views
         /// class 0 or 1. Border value 2 marks an error and 0 marks none. sender must be the
         /// MainWindow, and the method returns at once when sender is null.
         /// </summary>
-        public void CheckResult_LL(object sender, int input, double val, int comboBoxItem, bool CheckInputs, int loop)
+        public void CheckResult_LL(object sender, int input, double val, int classNr, bool CheckInputs, int loop)
         {
             if (sender == null)
             {
@@ -369,7 +369,7 @@ namespace LoopCalc.Views
 
             // Only the length for the selected class A or B is checked. A length of zero or less
             // counts as too low.
-            if (comboBoxItem == 0)
+            if (classNr == 0)
             {
                 if (double.Parse(((MainWindow)sender).DisplayLoopLenD1[loop]) <= 0)
                 {
@@ -387,7 +387,7 @@ namespace LoopCalc.Views
                     MainWindow.ObjViewModelLoopCalc._displayTooltips_Above[loop][3] = false;
                 }
             }
-            else if (comboBoxItem == 1)
+            else if (classNr == 1)
             {
                 if (double.Parse(((MainWindow)sender).DisplayLoopLenD2[loop]) <= 0)
                 {
@@ -415,7 +415,7 @@ namespace LoopCalc.Views
         /// This is the loop-length mode counterpart of CheckResult_LL. Slot 2 is the length input,
         /// and slots 5 and 6 are the derived cross-section for class 0 or 1, limited to 2.5.
         /// </summary>
-        public void CheckResult_CS(object sender, double val, int comboBoxItem, bool CheckInputs, int loop)
+        public void CheckResult_CS(object sender, double val, int classNr, bool CheckInputs, int loop)
         {
             if (sender == null)
             {
@@ -464,7 +464,7 @@ namespace LoopCalc.Views
                 }
             }
 
-            if (comboBoxItem == 0)
+            if (classNr == 0)
             {
                 if (double.Parse(((MainWindow)sender).DisplayCrossSecD1[loop]) <= 0)
                 {
@@ -482,7 +482,7 @@ namespace LoopCalc.Views
                     MainWindow.ObjViewModelLoopCalc._displayTooltips_Above[loop][5] = false;
                 }
             }
-            else if (comboBoxItem == 1)
+            else if (classNr == 1)
             {
                 if (double.Parse(((MainWindow)sender).DisplayCrossSecD2[loop]) <= 0)
                 {
