@@ -327,7 +327,6 @@ namespace LoopCalc.Views {
     private void TextBox_KeyUp(object sender, KeyEventArgs e) {
       // To keep right position of input caret
       int input_caret_index = (sender as TextBox).CaretIndex;
-      string tab_idx = (sender as TextBox).Tag.ToString();
       string input = "";
       // Setting the text to "" here only normalises an already empty field.
       if((sender as TextBox).Text.Length == 0) {

@@ -44,7 +44,7 @@ namespace LoopCalc.Views
                 (sender as TextBox).Text = parentWindow.TabsTextPrev[8];
                 sBattPeriph = (sender as TextBox).Text;
                 (sender as TextBox).CaretIndex = (sender as TextBox).Text.Length;
-                ((TextBox)(sender as TextBox)).ScrollToEnd();
+                (sender as TextBox).ScrollToEnd();
             }
 
             // Values with leading or trailing zeros are reparsed, so for example 007 becomes 7.

@@ -35,7 +35,7 @@ namespace LoopCalc.Views
                 // Cancels copy only when it comes from a drag-drop, so dragged text cannot leave
                 // the boxes while keyboard copy still works.
                 foreach (TextBox textBox in MainWindow.FindVisualChildren<TextBox>(this))
-                    DataObject.AddCopyingHandler(textBox, (tb, asd) => { if ((asd as DataObjectEventArgs).IsDragDrop) (asd as DataObjectEventArgs).CancelCommand(); });
+                    DataObject.AddCopyingHandler(textBox, (tb, asd) => { if (asd.IsDragDrop) asd.CancelCommand(); });
             };
         }
 
