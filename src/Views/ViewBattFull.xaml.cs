@@ -423,7 +423,7 @@ namespace LoopCalc.Views {
         else if(arrIndx == 1)
           new_max_Devper = Convert.ToInt32(input_value);
         // Restrict max devices per loop to 250
-        if(new_max_WEA * new_max_Devper > 250) {
+        if(new_max_WEA * new_max_Devper > ModelHardware.DevNumb) {
           MessageBox.Show(Application.Current.Resources["msg_WEAexceedsMaxLoopDev"].ToString(),
               Application.Current.Resources["cap_Error"].ToString(),
               MessageBoxButton.OK, MessageBoxImage.Error);
@@ -453,20 +453,20 @@ namespace LoopCalc.Views {
             MainWindow.AllDevices.CounterDevPerWEA[i, j] = 0;
             MainWindow.ObjViewModelBattery._displayDevPerWEACounter[i][j] = MainWindow.AllDevices.CounterDevPerWEA[i, j].ToString();
             MainWindow.ObjViewModelBattery._visibilityDevPerWEA[i][j] = false;
-            MainWindow.ObjViewModelLoopCalc.foregroundColorMod[i][18 + j] = MainWindow.colorFrgPassTxtb;
-            MainWindow.ObjViewModelLoopCalc.backgroundColorMod[i][18 + j] = MainWindow.colorBkgPassTxtb;
+            MainWindow.ObjViewModelLoopCalc.foregroundColorMod[i][(int)InputsNum.mpsu + j] = MainWindow.colorFrgPassTxtb;
+            MainWindow.ObjViewModelLoopCalc.backgroundColorMod[i][(int)InputsNum.mpsu + j] = MainWindow.colorBkgPassTxtb;
             // Initialize WEA counters - subtract calculated number of modules
-            MainWindow.AllDevices.CounterModules[i, j + 18] = MainWindow.AllDevices.CounterModules[i, j + 18] - MainWindow.AllDevices.CounterModules[i, j + 18];
+            MainWindow.AllDevices.CounterModules[i, (int)InputsNum.mpsu + j] = MainWindow.AllDevices.CounterModules[i, (int)InputsNum.mpsu + j] - MainWindow.AllDevices.CounterModules[i, (int)InputsNum.mpsu + j];
             // Sum of module devices by LOOP A and B
             MainWindow.AllDevices.CountModules[i] = MainWindow.SumarizeDevices(MainWindow.AllDevices.CounterModules, i);
-            MainWindow.ObjViewModelLoopCalc.displayModuleCounter[i][18 + j] = MainWindow.AllDevices.CounterModules[i, 18 + j].ToString();
+            MainWindow.ObjViewModelLoopCalc.displayModuleCounter[i][(int)InputsNum.mpsu + j] = MainWindow.AllDevices.CounterModules[i, (int)InputsNum.mpsu + j].ToString();
           }
           // Sum of devices by combining counters
           MainWindow.AllDevices.CountAllDevices[i] =
               MainWindow.AllDevices.CountDetectors[i] + MainWindow.AllDevices.CountModules[i] +
               MainWindow.AllDevices.CountAccessories[i] + MainWindow.AllDevices.CountSounders[i];
           // If over 250 -> display red color
-          if(MainWindow.AllDevices.CountAllDevices[i] >= 250)
+          if(MainWindow.AllDevices.CountAllDevices[i] >= ModelHardware.DevNumb)
             parentWindow.colorFrgAllDevicesLbl[i] = MainWindow.colorFrgError;
           else
             parentWindow.colorFrgAllDevicesLbl[i] = parentWindow.colorFrgActBtn;

@@ -468,7 +468,7 @@ namespace LoopCalc.Views
                 // exceed 250. The check uses temporary copies, so a rejected entry leaves the
                 // model untouched. For example, 10 × 25 = 250 passes, but 11 × 25 = 275 restores
                 // the previous text and stops here.
-                if (tempMaxWEA * tempMaxDevPerWEA > 250)  //skontroluje sa pred zápisom, či by hodnota súčinu nebola prehnane veľká
+                if (tempMaxWEA * tempMaxDevPerWEA > ModelHardware.DevNumb)  //skontroluje sa pred zápisom, či by hodnota súčinu nebola prehnane veľká
                 {
                     MessageBox.Show(Application.Current.Resources["msg_WEAexceedsMaxLoopDev"].ToString(),
                                               Application.Current.Resources["cap_Error"].ToString(),
@@ -522,7 +522,7 @@ namespace LoopCalc.Views
                     MainWindow.AllDevices.CountAllDevices[j] = MainWindow.AllDevices.CountDetectors[j] + MainWindow.AllDevices.CountModules[j] + MainWindow.AllDevices.CountAccessories[j] + MainWindow.AllDevices.CountSounders[j];   //zaktualizovaná premenná v modeli
                     // 250 devices per loop is the same ceiling used by the limit product above. At
                     // or over it, the loop's total label is drawn in the error colour.
-                    if (MainWindow.AllDevices.CountAllDevices[j] >= 250)
+                    if (MainWindow.AllDevices.CountAllDevices[j] >= ModelHardware.DevNumb)
                     {
                         parentWindow.colorFrgAllDevicesLbl[j] = MainWindow.colorFrgError;
                     }
