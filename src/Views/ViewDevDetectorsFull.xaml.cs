@@ -30,7 +30,7 @@ namespace LoopCalc.Views
                 {
                     MessageBox.Show(Application.Current.Resources["msg_RefError"].ToString(), Application.Current.Resources["cap_FatalError"].ToString(), MessageBoxButton.OK, MessageBoxImage.Error);
                     // Without the main window no handler can run, so the window is closed.
-                    Window.GetWindow(this).Close();        // 1.1.0 [04] - Escape button fatal failure
+                    Window.GetWindow(this).Close();
                     return;
                 }
 
@@ -38,7 +38,7 @@ namespace LoopCalc.Views
                 {
                     // Drag-and-drop copying out of the boxes is cancelled; clipboard copy still
                     // works.
-                    DataObject.AddCopyingHandler(tb, (_, @as) => { if (@as.IsDragDrop) { @as.CancelCommand(); } }); // 1.0.2 - Drag and drop copying block!
+                    DataObject.AddCopyingHandler(tb, (_, @as) => { if (@as.IsDragDrop) { @as.CancelCommand(); } });
                 }
             };
         }
@@ -53,7 +53,7 @@ namespace LoopCalc.Views
             inpIndx = int.Parse(sInpIndx);
             arrIndx = int.Parse(sArrayIndx);
 
-            // 1.2.0 [07] - Text background color is set to focus color if it wasn't set to active color before
+            // Text background color is set to focus color if it wasn't set to active color before
             if (((TextBox)sender).Background != MainWindow.colorBkgActTxtb)
             {
                 MainWindow.ObjViewModelLoopCalc.backgroundColorDet[loopNr][arrIndx] = MainWindow.colorBkgOnFocus;
@@ -66,14 +66,14 @@ namespace LoopCalc.Views
 
         private void TextBox_LostFocus(object sender, RoutedEventArgs e)
         {
-            // 1.0.5 [55] - Reset back color
+            // Reset back color
             if (((TextBox)sender).Background != MainWindow.colorBkgActTxtb)
             {
                 MainWindow.ObjViewModelLoopCalc.backgroundColorDet[loopNr][arrIndx] = MainWindow.colorBkgPassTxtb;
                 parentWindow.BackgroundColorDet = MainWindow.ObjViewModelLoopCalc.backgroundColorDet;
             }
 
-            // 1.2.0 [15] - Refresh loop number choice!
+            // Refresh loop number choice!
             MainWindow.ObjViewModelBattery.displayLoopChoosen = MainWindow.AllDevices.LoopChoosen.ToString();
             parentWindow.DisplayLoopChoosen = MainWindow.ObjViewModelBattery.displayLoopChoosen;
         }
@@ -86,13 +86,12 @@ namespace LoopCalc.Views
             // out of the loop total for them and a box showing zero keeps its zero.
             if (e.Key == Key.Left || e.Key == Key.Right || e.Key == Key.Tab || e.Key == Key.LeftShift || e.Key == Key.RightShift) return;
 
-            // 1.0.4 [47] - Reset a current value
+            // Reset a current value
             if (((TextBox)sender).Text == MainWindow.ZERO_INT_FORMAT) ((TextBox)sender).Clear();
 
-            // 1.0.7 [59A] - Clipboard handles up CTRL+C and CTRL+X
+            // Clipboard handles up CTRL+C and CTRL+X
             if (e.Key == Key.LeftCtrl || e.Key == Key.RightCtrl) return;
 
-            // 1.4.1 - Separate messages and error handling "ON/OFF" option implementation
             for (int ix = 0; ix < parentWindow.ShowMessageBoxes.Length; ix++)
             {
                 parentWindow.ShowMessageBoxes[ix] = true;
@@ -167,7 +166,7 @@ namespace LoopCalc.Views
 
         private void TextBox_KeyUp(object sender, KeyEventArgs e)
         {
-            // 1.0.7 [59A] Navigation and modifier keys - KeyUp section
+            // Navigation and modifier keys
             if (e.Key == Key.Left || e.Key == Key.Right || e.Key == Key.Tab || e.Key == Key.LeftShift || e.Key == Key.RightShift) return;
 
             if (((TextBox)sender).Text.Length == 0)
@@ -182,7 +181,7 @@ namespace LoopCalc.Views
             }
             else if (ModelHardware.IsValidDouble(sValue))
             {
-                // 1.3.4 [03] - Prevent value replace during deletion
+                // Prevent value replace during deletion
                 if (e.Key != Key.Delete && e.Key != Key.Back)
                     ((TextBox)sender).Text = sValue;
                 sValue = ((TextBox)sender).Text;
