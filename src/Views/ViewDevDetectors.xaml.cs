@@ -102,7 +102,7 @@ namespace LoopCalc.Views
             // An emptied box is shown as zero at once so the count never stays blank.
             if ((sender as TextBox).Text.Length == 0)
             {
-                (sender as TextBox).Text = MainWindow.ZERO_INT_FORMAT.ToString();
+                (sender as TextBox).Text = MainWindow.ZERO_INT_FORMAT;
             }
             string sVal = (sender as TextBox).Text;
             if (sVal.Length == 0 || sVal == " ")

@@ -88,7 +88,7 @@ namespace LoopCalc.Views
             // The Tag must hold the input index and the array index in the form ParseCommandParam
             // reads. Input 1 is modules, 2 is accessories and 9 is devices per WEA. int.Parse
             // throws on anything else.
-            param = ((FrameworkElement)(sender as TextBox)).Tag.ToString();
+            param = (sender as TextBox).Tag.ToString();
             MainWindow.ParseCommandParam(in param, ref sInpIndx, ref sArrayIndx);
             inpIndx = int.Parse(sInpIndx);
             arrIndx = int.Parse(sArrayIndx);
@@ -181,19 +181,18 @@ namespace LoopCalc.Views
             if (tbContent.Length == 0 || tbContent == " ")
             {
                 (sender as TextBox).Text = MainWindow.ZERO_INT_FORMAT;
-                tbContent = MainWindow.ZERO_INT_FORMAT.ToString();
+                tbContent = MainWindow.ZERO_INT_FORMAT;
             }
             else if (!MainWindow.ValidateValues(MainWindow.AllDevices.LoopChoosen, sInpIndx, sArrayIndx, tbContent) ||
                 MainWindow.TooManySeparators(tbContent, 0) || !previewPassed)
             {
-                int sectionW = int.Parse(sInpIndx);
-                if (sectionW == 1)
+                if (inpIndx == 1)
                 {
                     (sender as TextBox).Text = parentWindow.TabsTextPrev[1];
                     MainWindow.ObjViewModelLoopCalc.displayModuleCounter[MainWindow.AllDevices.LoopChoosen][arrIndx] = (sender as TextBox).Text;
                     parentWindow.DisplayModuleCounter = MainWindow.ObjViewModelLoopCalc.displayModuleCounter;
                 }
-                else if (sectionW == 2)
+                else if (inpIndx == 2)
                 {
                     (sender as TextBox).Text = parentWindow.TabsTextPrev[2];
                     MainWindow.ObjViewModelLoopCalc.displayAccessoryCounter[MainWindow.AllDevices.LoopChoosen][arrIndx] = (sender as TextBox).Text;
@@ -629,7 +628,7 @@ namespace LoopCalc.Views
 
             // Ošetření pro prázdný textblock - zaveď nulu
             if ((sender as TextBox).Text.Length == 0)
-                (sender as TextBox).Text = MainWindow.ZERO_INT_FORMAT.ToString();
+                (sender as TextBox).Text = MainWindow.ZERO_INT_FORMAT;
 
             CalcModules(sender, parentWindow);
         }

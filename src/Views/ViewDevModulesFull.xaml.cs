@@ -194,19 +194,18 @@ namespace LoopCalc.Views {
                 if (!MainWindow.ValidateValues(loopNr, sInpIndx, sArrayIndx, sValue) || MainWindow.TooManySeparators(sValue, 0))
                 {
                     (sender as TextBox).Text = parentWindow.TabsTextPrev[1];
-                    int a = int.Parse(sInpIndx);
-                    if (a == 1)
+                    if (inpIndx == 1)
                     {
                         (sender as TextBox).Text = parentWindow.TabsTextPrev[1];
                         MainWindow.ObjViewModelLoopCalc.displayModuleCounter[loopNr][arrIndx] = (sender as TextBox).Text;
                     }
-                    else if (a == 2)
+                    else if (inpIndx == 2)
                     {
                         (sender as TextBox).Text = parentWindow.TabsTextPrev[2];
                         MainWindow.ObjViewModelLoopCalc.displayAccessoryCounter[loopNr][arrIndx] = (sender as TextBox).Text;
                         parentWindow.DisplayAccessoryCounter = MainWindow.ObjViewModelLoopCalc.displayAccessoryCounter;
                     }
-                    else if (a == 9)
+                    else if (inpIndx == 9)
                     {
                         (sender as TextBox).Text = parentWindow.TabsTextPrev[1];
                         MainWindow.ObjViewModelBattery._displayDevPerWEACounter[loopNr][arrIndx] = (sender as TextBox).Text;

@@ -50,9 +50,7 @@ namespace LoopCalc.Views
                 }
 
                 //Adding an event handler to block drag and drop for all TextBoxes inside this editor view.
-                IEnumerable<object> textBoxes = MainWindow.FindVisualChildren<TextBox>(this);
-
-                foreach (TextBox textBox in textBoxes)
+                foreach (TextBox textBox in MainWindow.FindVisualChildren<TextBox>(this))
                 {
                     // Dragging text out of the boxes is cancelled, which blocks drag and drop as
                     // the comment above states. Copying through the clipboard still works.
@@ -217,7 +215,7 @@ namespace LoopCalc.Views
                     // the previous text and puts the caret at the end. The display mirror is
                     // updated so the bound value matches the box.
                     if (!MainWindow.ValidateValues(MainWindow.AllDevices.LoopChoosen, sInpIndx, sArrayIndx, sStr)
-                        || MainWindow.TooManySeparators(sStr.ToString(), 0) || previewPassed == false)
+                        || MainWindow.TooManySeparators(sStr, 0) || previewPassed == false)
                     {
                         (sender as TextBox).Text = parentWindow.TabsTextPrev[3];
                         (sender as TextBox).CaretIndex = (sender as TextBox).Text.Length;
@@ -234,7 +232,7 @@ namespace LoopCalc.Views
                     // An invalid tone type empties the box and returns without storing anything.
                     // The empty box then gets the on-focus colour, and LostFocus later turns it
                     // into 27.
-                    if (!ModelHardware.IsValidInt(sStr) || MainWindow.TooManySeparators(sStr.ToString(), 0))
+                    if (!ModelHardware.IsValidInt(sStr) || MainWindow.TooManySeparators(sStr, 0))
                     {
                         (sender as TextBox).Text = "";
 
@@ -549,7 +547,7 @@ namespace LoopCalc.Views
             // An emptied box shows zero at once, so calcSounders sees a parseable value.
             if ((sender as TextBox).Text.Length == 0)
             {
-                (sender as TextBox).Text = MainWindow.ZERO_INT_FORMAT.ToString();
+                (sender as TextBox).Text = MainWindow.ZERO_INT_FORMAT;
             }
 
             calcSounders(sender);

@@ -30,17 +30,15 @@ namespace LoopCalc.Views
                     return;
                 }
 
-                var txbList = MainWindow.FindVisualChildren<TextBox>(this);
-                foreach(TextBox txb in txbList)
+                foreach(TextBox txb in MainWindow.FindVisualChildren<TextBox>(this))
                 {
                     // Drag-and-drop copying out of the boxes is cancelled; keyboard copying still
                     // works.
                     DataObject.AddCopyingHandler(txb, (tb, @as) =>
                     {
-                        DataObjectEventArgs asE = @as;
-                        if(asE.IsDragDrop)
+                        if(@as.IsDragDrop)
                         {
-                            asE.CancelCommand();
+                            @as.CancelCommand();
                         }
                     });
                 }
@@ -215,7 +213,7 @@ namespace LoopCalc.Views
                 }
                 else if(inpIndx == 6)
                 {
-                    if(!ModelHardware.IsValidInt(sValue) || MainWindow.TooManySeparators(sValue.ToString(), 0))
+                    if(!ModelHardware.IsValidInt(sValue) || MainWindow.TooManySeparators(sValue, 0))
                     {
                         (sender as TextBox).Text = parentWindow.TabsTextPrev[3];
 
