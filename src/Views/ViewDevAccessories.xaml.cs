@@ -157,9 +157,9 @@ namespace LoopCalc.Views
                 if (((int)cr + MainWindow.AllDevices.CountDetectors[MainWindow.AllDevices.LoopChoosen] +
                         MainWindow.AllDevices.CountModules[MainWindow.AllDevices.LoopChoosen] +
                             MainWindow.AllDevices.CountAccessories[MainWindow.AllDevices.LoopChoosen] +
-                            MainWindow.AllDevices.CountSounders[MainWindow.AllDevices.LoopChoosen]) > 250 && arrIndx != 1)
+                            MainWindow.AllDevices.CountSounders[MainWindow.AllDevices.LoopChoosen]) > ModelHardware.DevNumb && arrIndx != 1)
                 {
-                    (sender as TextBox).Text = (250 -
+                    (sender as TextBox).Text = (ModelHardware.DevNumb -
                         (MainWindow.AllDevices.CountAllDevices[MainWindow.AllDevices.LoopChoosen] -
                             MainWindow.AllDevices.CounterAccessories[MainWindow.AllDevices.LoopChoosen, arrIndx])).ToString();
                     cr = double.Parse((sender as TextBox).Text.Replace(MainWindow.OTHER_DECIMAL_SEPARATOR_STR, MainWindow.OS_DECIMAL_SEPARATOR_STR));
@@ -188,7 +188,7 @@ namespace LoopCalc.Views
                         MainWindow.AllDevices.CountSounders[MainWindow.AllDevices.LoopChoosen];
 
                 // Highlight act. loop count if number of devices reaches the limit
-                if (MainWindow.AllDevices.CountAllDevices[MainWindow.AllDevices.LoopChoosen] >= 250)
+                if (MainWindow.AllDevices.CountAllDevices[MainWindow.AllDevices.LoopChoosen] >= ModelHardware.DevNumb)
                 {
                     parentWindow.colorFrgAllDevicesLbl[MainWindow.AllDevices.LoopChoosen] = MainWindow.colorFrgError;
                 }

@@ -147,9 +147,9 @@ namespace LoopCalc.Views
                 // and sounders on this loop must not exceed 250. FRIFRL is exempt because it is
                 // also left out of the detector count at line 179. Example: with 240 other
                 // devices, typing 15 gives 255, so the box is rewritten to 250 - 240 = 10.
-                if (((int)value + MainWindow.AllDevices.CountDetectors[MainWindow.AllDevices.LoopChoosen] + MainWindow.AllDevices.CountModules[MainWindow.AllDevices.LoopChoosen] + MainWindow.AllDevices.CountAccessories[MainWindow.AllDevices.LoopChoosen] + MainWindow.AllDevices.CountSounders[MainWindow.AllDevices.LoopChoosen]) > 250 && arrIndx != (int)DEV_DET.FRIFRL)
+                if (((int)value + MainWindow.AllDevices.CountDetectors[MainWindow.AllDevices.LoopChoosen] + MainWindow.AllDevices.CountModules[MainWindow.AllDevices.LoopChoosen] + MainWindow.AllDevices.CountAccessories[MainWindow.AllDevices.LoopChoosen] + MainWindow.AllDevices.CountSounders[MainWindow.AllDevices.LoopChoosen]) > ModelHardware.DevNumb && arrIndx != (int)DEV_DET.FRIFRL)
                 {
-                    (sender as TextBox).Text = (250 - (MainWindow.AllDevices.CountAllDevices[MainWindow.AllDevices.LoopChoosen] - MainWindow.AllDevices.CounterDetectors[MainWindow.AllDevices.LoopChoosen, arrIndx])).ToString();
+                    (sender as TextBox).Text = (ModelHardware.DevNumb - (MainWindow.AllDevices.CountAllDevices[MainWindow.AllDevices.LoopChoosen] - MainWindow.AllDevices.CounterDetectors[MainWindow.AllDevices.LoopChoosen, arrIndx])).ToString();
                     value = double.Parse((sender as TextBox).Text.Replace(MainWindow.OTHER_DECIMAL_SEPARATOR_STR, MainWindow.OS_DECIMAL_SEPARATOR_STR));
                 }
                 else
@@ -169,7 +169,7 @@ namespace LoopCalc.Views
                 MainWindow.AllDevices.CountAllDevices[MainWindow.AllDevices.LoopChoosen] = MainWindow.AllDevices.CountDetectors[MainWindow.AllDevices.LoopChoosen] + MainWindow.AllDevices.CountModules[MainWindow.AllDevices.LoopChoosen] + MainWindow.AllDevices.CountAccessories[MainWindow.AllDevices.LoopChoosen] + MainWindow.AllDevices.CountSounders[MainWindow.AllDevices.LoopChoosen];
                 // The total label turns to the error colour once the loop reaches 250, so a full
                 // loop is flagged even though the cap allows exactly 250.
-                if (MainWindow.AllDevices.CountAllDevices[MainWindow.AllDevices.LoopChoosen] >= 250)
+                if (MainWindow.AllDevices.CountAllDevices[MainWindow.AllDevices.LoopChoosen] >= ModelHardware.DevNumb)
                 {
                     parentWindow.colorFrgAllDevicesLbl[MainWindow.AllDevices.LoopChoosen] = MainWindow.colorFrgError;
                 }

@@ -150,12 +150,12 @@ namespace LoopCalc.Views
                 // already taken out of CountDetectors, so the new entry replaces it rather than
                 // adding to it. Index 9 is exempt from the cap, matching its exclusion from the
                 // detector sum on KeyUp.
-                if ((int)value + MainWindow.AllDevices.CountDetectors[loopNr] + MainWindow.AllDevices.CountModules[loopNr] + MainWindow.AllDevices.CountAccessories[loopNr] + MainWindow.AllDevices.CountSounders[loopNr] > 250 && arrIndx != 9)
+                if ((int)value + MainWindow.AllDevices.CountDetectors[loopNr] + MainWindow.AllDevices.CountModules[loopNr] + MainWindow.AllDevices.CountAccessories[loopNr] + MainWindow.AllDevices.CountSounders[loopNr] > ModelHardware.DevNumb && arrIndx != (int)DEV_DET.FRIFRL)
                 {
                     // Over the cap, sValue becomes the room left for this field: 250 minus all
                     // devices except this field's current count. With 240 devices of which this
                     // field holds 10, up to 20 fit. KeyUp then writes that figure into the box.
-                    sValue = (250 - (MainWindow.AllDevices.CountAllDevices[loopNr] - MainWindow.AllDevices.CounterDetectors[loopNr, arrIndx])).ToString();
+                    sValue = (ModelHardware.DevNumb - (MainWindow.AllDevices.CountAllDevices[loopNr] - MainWindow.AllDevices.CounterDetectors[loopNr, arrIndx])).ToString();
                     value = double.Parse(sValue.Replace(MainWindow.OTHER_DECIMAL_SEPARATOR_STR, MainWindow.OS_DECIMAL_SEPARATOR_STR));
                     return;
                 }
@@ -202,11 +202,11 @@ namespace LoopCalc.Views
 
                 // Index 9 is left out of the detector total, so it does not count toward the loop
                 // device count.
-                MainWindow.AllDevices.CountDetectors[loopNr] = MainWindow.SumarizeDevices(MainWindow.AllDevices.CounterDetectors, loopNr) - MainWindow.AllDevices.CounterDetectors[loopNr, 9];
+                MainWindow.AllDevices.CountDetectors[loopNr] = MainWindow.SumarizeDevices(MainWindow.AllDevices.CounterDetectors, loopNr) - MainWindow.AllDevices.CounterDetectors[loopNr, (int)DEV_DET.FRIFRL];
                 MainWindow.AllDevices.CountAllDevices[loopNr] = MainWindow.AllDevices.CountDetectors[loopNr] + MainWindow.AllDevices.CountModules[loopNr] + MainWindow.AllDevices.CountAccessories[loopNr] + MainWindow.AllDevices.CountSounders[loopNr];
                 // The count label turns to the error colour at 250 or more, the loop's device
                 // limit.
-                if (MainWindow.AllDevices.CountAllDevices[loopNr] >= 250) { parentWindow.colorFrgAllDevicesLbl[loopNr] = MainWindow.colorFrgError; }
+                if (MainWindow.AllDevices.CountAllDevices[loopNr] >= ModelHardware.DevNumb) { parentWindow.colorFrgAllDevicesLbl[loopNr] = MainWindow.colorFrgError; }
                 else { parentWindow.colorFrgAllDevicesLbl[loopNr] = parentWindow.colorFrgActBtn; }
                 parentWindow.ForegroundAllDevicesLbl = parentWindow.colorFrgAllDevicesLbl;             
                 MainWindow.ObjViewModelLoopCalc.displayAllDevicesCount[loopNr] = MainWindow.AllDevices.CountAllDevices[loopNr].ToString();

@@ -312,14 +312,14 @@ namespace LoopCalc.Views
                 {
                     // Pokud je DWEA uzlů více než počet přidružených WEA krát maximum na WEA nebo než volná kapacita okruhu, ořízni
                     if ((int)countValue > MainWindow.AllDevices.CounterWEA[MainWindow.AllDevices.LoopChoosen, arrIndx] * MainWindow.AllDevices.MaxDevPerWEA
-                            || (int)countValue > 250 - MainWindow.AllDevices.CountAllDevices[MainWindow.AllDevices.LoopChoosen])
+                            || (int)countValue > ModelHardware.DevNumb - MainWindow.AllDevices.CountAllDevices[MainWindow.AllDevices.LoopChoosen])
                     {
                         // The device count is cut to the smaller of two limits: WEA count times
                         // MaxDevPerWEA, or the free loop capacity less the WEA count. Example with
                         // MaxDevPerWEA 10, 2 WEA and 200 devices on the loop: min(20, 250 - 200 -
                         // 2) = 20.
                         countValue = System.Math.Min(MainWindow.AllDevices.CounterWEA[MainWindow.AllDevices.LoopChoosen, arrIndx]
-                            * MainWindow.AllDevices.MaxDevPerWEA, 250 - MainWindow.AllDevices.CountAllDevices[MainWindow.AllDevices.LoopChoosen]
+                            * MainWindow.AllDevices.MaxDevPerWEA, ModelHardware.DevNumb - MainWindow.AllDevices.CountAllDevices[MainWindow.AllDevices.LoopChoosen]
                             - MainWindow.AllDevices.CounterWEA[MainWindow.AllDevices.LoopChoosen, arrIndx]);
                         MainWindow.ObjViewModelLoopCalc._explicitDPWEATooltipVisibility = true;
                     }
@@ -371,7 +371,7 @@ namespace LoopCalc.Views
                         + MainWindow.AllDevices.CountSounders[MainWindow.AllDevices.LoopChoosen];
                 }
 
-                if (deviceLimit > 250)                // Když je překročena celková suma
+                if (deviceLimit > ModelHardware.DevNumb)                // Když je překročena celková suma
                 {
                     // Accessory index 1 is left out of the loop accessory total, so it is never
                     // cut back to the loop capacity.
@@ -386,15 +386,15 @@ namespace LoopCalc.Views
                             // WEA modules are not clipped by the loop capacity here. Their limit
                             // is MaxWEA, checked above and again after storing.
                             if (arrIndx != 18 && arrIndx != 19)
-                                (sender as TextBox).Text = (250 - (MainWindow.AllDevices.CountAllDevices[MainWindow.AllDevices.LoopChoosen]
+                                (sender as TextBox).Text = (ModelHardware.DevNumb - (MainWindow.AllDevices.CountAllDevices[MainWindow.AllDevices.LoopChoosen]
                                     - MainWindow.AllDevices.CounterModules[MainWindow.AllDevices.LoopChoosen, arrIndx])).ToString();
                         }
                         else if (inpIndx == 2)
-                            (sender as TextBox).Text = (250 - (MainWindow.AllDevices.CountAllDevices[MainWindow.AllDevices.LoopChoosen]
+                            (sender as TextBox).Text = (ModelHardware.DevNumb - (MainWindow.AllDevices.CountAllDevices[MainWindow.AllDevices.LoopChoosen]
                                 - MainWindow.AllDevices.CounterAccessories[MainWindow.AllDevices.LoopChoosen, arrIndx])).ToString();
                         else if (inpIndx == 9)
                             (sender as TextBox).Text = System.Math.Min(MainWindow.AllDevices.CounterWEA[MainWindow.AllDevices.LoopChoosen, arrIndx]
-                                * MainWindow.AllDevices.MaxDevPerWEA, 250 - MainWindow.AllDevices.CountAllDevices[MainWindow.AllDevices.LoopChoosen]
+                                * MainWindow.AllDevices.MaxDevPerWEA, ModelHardware.DevNumb - MainWindow.AllDevices.CountAllDevices[MainWindow.AllDevices.LoopChoosen]
                                 - MainWindow.AllDevices.CounterWEA[MainWindow.AllDevices.LoopChoosen, arrIndx]).ToString();
 
                         countValue = double.Parse((sender as TextBox).Text.Replace(MainWindow.OTHER_DECIMAL_SEPARATOR_STR, MainWindow.OS_DECIMAL_SEPARATOR_STR));
@@ -583,7 +583,7 @@ namespace LoopCalc.Views
             MainWindow.AllDevices.CountAllDevices[MainWindow.AllDevices.LoopChoosen] = MainWindow.AllDevices.CountDetectors[MainWindow.AllDevices.LoopChoosen] + MainWindow.AllDevices.CountModules[MainWindow.AllDevices.LoopChoosen]
                 + MainWindow.AllDevices.CountAccessories[MainWindow.AllDevices.LoopChoosen] + MainWindow.AllDevices.CountSounders[MainWindow.AllDevices.LoopChoosen];
             // The loop label turns to the error colour at 250 devices already, not only above it.
-            if (MainWindow.AllDevices.CountAllDevices[MainWindow.AllDevices.LoopChoosen] >= 250)
+            if (MainWindow.AllDevices.CountAllDevices[MainWindow.AllDevices.LoopChoosen] >= ModelHardware.DevNumb)
                 parentWindow.colorFrgAllDevicesLbl[MainWindow.AllDevices.LoopChoosen] = MainWindow.colorFrgError;
             else
                 parentWindow.colorFrgAllDevicesLbl[MainWindow.AllDevices.LoopChoosen] = parentWindow.colorFrgActBtn;

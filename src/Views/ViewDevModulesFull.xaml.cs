@@ -315,9 +315,9 @@ namespace LoopCalc.Views {
                     // Devices per external unit are capped both by units × MaxDevPerWEA and by the
                     // room left under the 250-device loop limit. Example: 3 units × 4 = 12 with
                     // 245 used makes 250 - 245 - 3 = 2.
-                    if ((int)value > MainWindow.AllDevices.CounterWEA[loopNr, arrIndx] * MainWindow.AllDevices.MaxDevPerWEA || (int)value > 250 - MainWindow.AllDevices.CountAllDevices[loopNr])
+                    if ((int)value > MainWindow.AllDevices.CounterWEA[loopNr, arrIndx] * MainWindow.AllDevices.MaxDevPerWEA || (int)value > ModelHardware.DevNumb - MainWindow.AllDevices.CountAllDevices[loopNr])
                     {
-                        value = Math.Min(MainWindow.AllDevices.CounterWEA[loopNr, arrIndx] * MainWindow.AllDevices.MaxDevPerWEA, 250 - MainWindow.AllDevices.CountAllDevices[loopNr] - MainWindow.AllDevices.CounterWEA[loopNr, arrIndx]);
+                        value = Math.Min(MainWindow.AllDevices.CounterWEA[loopNr, arrIndx] * MainWindow.AllDevices.MaxDevPerWEA, ModelHardware.DevNumb - MainWindow.AllDevices.CountAllDevices[loopNr] - MainWindow.AllDevices.CounterWEA[loopNr, arrIndx]);
                         MainWindow.ObjViewModelLoopCalc._explicitDPWEATooltipVisibility = true;
                     }
                     sValue = value.ToString();
@@ -359,7 +359,7 @@ namespace LoopCalc.Views {
                 }
                 // Over 250, sValue becomes the largest value that still fits, and KeyUp later
                 // writes that value into the box.
-                if (count > 250)
+                if (count > ModelHardware.DevNumb)
                 {
                     // Accessory cell 1 is left out of the accessory total further down, so it is
                     // not clamped to the loop limit.
@@ -372,7 +372,7 @@ namespace LoopCalc.Views {
                     {
                         if (arrIndx != 18 && arrIndx != 19)
                         {
-                            sValue = (250 - (MainWindow.AllDevices.CountAllDevices[loopNr] - MainWindow.AllDevices.CounterModules[loopNr, arrIndx])).ToString();
+                            sValue = (ModelHardware.DevNumb - (MainWindow.AllDevices.CountAllDevices[loopNr] - MainWindow.AllDevices.CounterModules[loopNr, arrIndx])).ToString();
                         }
                         else
                         {
@@ -381,11 +381,11 @@ namespace LoopCalc.Views {
                     }
                     else if (inpIndx == 2)
                     {
-                        sValue = (250 - (MainWindow.AllDevices.CountAllDevices[loopNr] - MainWindow.AllDevices.CounterAccessories[loopNr, arrIndx])).ToString();
+                        sValue = (ModelHardware.DevNumb - (MainWindow.AllDevices.CountAllDevices[loopNr] - MainWindow.AllDevices.CounterAccessories[loopNr, arrIndx])).ToString();
                     }
                     else if (inpIndx == 9)
                     {
-                        sValue = Math.Min(MainWindow.AllDevices.CounterWEA[loopNr, arrIndx] * MainWindow.AllDevices.MaxDevPerWEA, 250 - MainWindow.AllDevices.CountAllDevices[loopNr] - MainWindow.AllDevices.CounterWEA[loopNr, arrIndx]).ToString();
+                        sValue = Math.Min(MainWindow.AllDevices.CounterWEA[loopNr, arrIndx] * MainWindow.AllDevices.MaxDevPerWEA, ModelHardware.DevNumb - MainWindow.AllDevices.CountAllDevices[loopNr] - MainWindow.AllDevices.CounterWEA[loopNr, arrIndx]).ToString();
                     }
                     value = double.Parse(sValue.Replace(MainWindow.OTHER_DECIMAL_SEPARATOR_STR, MainWindow.OS_DECIMAL_SEPARATOR_STR));
                     return;
@@ -589,7 +589,7 @@ namespace LoopCalc.Views {
             // The loop total is rebuilt from the category totals. Reaching 250 counts as an error,
             // even though KeyDown only clamps totals that go above 250.
             MainWindow.AllDevices.CountAllDevices[loopNr] = MainWindow.AllDevices.CountDetectors[loopNr] + MainWindow.AllDevices.CountModules[loopNr] + MainWindow.AllDevices.CountAccessories[loopNr] + MainWindow.AllDevices.CountSounders[loopNr];
-            if (MainWindow.AllDevices.CountAllDevices[loopNr] >= 250)
+            if (MainWindow.AllDevices.CountAllDevices[loopNr] >= ModelHardware.DevNumb)
             {
                 parentWindow.colorFrgAllDevicesLbl[loopNr] = MainWindow.colorFrgError;
             }

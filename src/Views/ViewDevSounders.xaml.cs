@@ -305,9 +305,9 @@ namespace LoopCalc.Views
                         + MainWindow.AllDevices.CountDetectors[MainWindow.AllDevices.LoopChoosen]
                         + MainWindow.AllDevices.CountModules[MainWindow.AllDevices.LoopChoosen]
                         + MainWindow.AllDevices.CountAccessories[MainWindow.AllDevices.LoopChoosen]
-                        + MainWindow.AllDevices.CountSounders[MainWindow.AllDevices.LoopChoosen] > 250)
+                        + MainWindow.AllDevices.CountSounders[MainWindow.AllDevices.LoopChoosen] > ModelHardware.DevNumb)
                     {
-                        (sender as TextBox).Text = (250
+                        (sender as TextBox).Text = (ModelHardware.DevNumb
                             - (MainWindow.AllDevices.CountAllDevices[MainWindow.AllDevices.LoopChoosen] - MainWindow.AllDevices.CounterSounders[MainWindow.AllDevices.LoopChoosen, arrIndx]
                             - (MainWindow.AllDevices.ArraySounders[arrIndx, 7] == "1" ? MainWindow.AllDevices.CounterSounders[MainWindow.AllDevices.LoopChoosen, arrIndx + 1] : 0))).ToString();
                         // Reparse so that the capped value, not the typed one, is stored below.
@@ -425,7 +425,7 @@ namespace LoopCalc.Views
 
             // The label turns to the error colour when the total reaches 250, even though 250
             // itself is allowed by the cap above.
-            if (MainWindow.AllDevices.CountAllDevices[MainWindow.AllDevices.LoopChoosen] >= 250)
+            if (MainWindow.AllDevices.CountAllDevices[MainWindow.AllDevices.LoopChoosen] >= ModelHardware.DevNumb)
             {
                 parentWindow.colorFrgAllDevicesLbl[MainWindow.AllDevices.LoopChoosen] = MainWindow.colorFrgError;
             }

@@ -267,12 +267,12 @@ namespace LoopCalc.Views
 
                 if(sValue.Length > 0)
                 {
-                    if(((int)value + MainWindow.AllDevices.CountDetectors[loopNr] + MainWindow.AllDevices.CountModules[loopNr] + MainWindow.AllDevices.CountAccessories[loopNr] + MainWindow.AllDevices.CountSounders[loopNr]) > 250)
+                    if(((int)value + MainWindow.AllDevices.CountDetectors[loopNr] + MainWindow.AllDevices.CountModules[loopNr] + MainWindow.AllDevices.CountAccessories[loopNr] + MainWindow.AllDevices.CountSounders[loopNr]) > ModelHardware.DevNumb)
                     {
                         // The room is computed from CountAllDevices, the total stored at the last
                         // KeyUp, with this field's current count (both slots of a paired row) added
                         // back so it is not counted twice.
-                        sValue = (250 - (MainWindow.AllDevices.CountAllDevices[loopNr] - MainWindow.AllDevices.CounterSounders[loopNr, arrIndx] - (MainWindow.AllDevices.ArraySounders[arrIndx, 7] == "1" ? MainWindow.AllDevices.CounterSounders[loopNr, arrIndx + 1] : 0))).ToString();
+                        sValue = (ModelHardware.DevNumb - (MainWindow.AllDevices.CountAllDevices[loopNr] - MainWindow.AllDevices.CounterSounders[loopNr, arrIndx] - (MainWindow.AllDevices.ArraySounders[arrIndx, 7] == "1" ? MainWindow.AllDevices.CounterSounders[loopNr, arrIndx + 1] : 0))).ToString();
                         value = double.Parse(sValue.Replace(MainWindow.OTHER_DECIMAL_SEPARATOR_STR, MainWindow.OS_DECIMAL_SEPARATOR_STR));
                     }
                     else
@@ -414,7 +414,7 @@ namespace LoopCalc.Views
             MainWindow.AllDevices.CountSounders[loopNr] = MainWindow.SumarizeDevices(MainWindow.AllDevices.CounterSounders, loopNr);
             MainWindow.AllDevices.CountAllDevices[loopNr] = MainWindow.AllDevices.CountDetectors[loopNr] + MainWindow.AllDevices.CountModules[loopNr] + MainWindow.AllDevices.CountAccessories[loopNr] + MainWindow.AllDevices.CountSounders[loopNr];
             // The total label turns to the error colour once the loop reaches 250.
-            if(MainWindow.AllDevices.CountAllDevices[loopNr] >= 250)
+            if(MainWindow.AllDevices.CountAllDevices[loopNr] >= ModelHardware.DevNumb)
             {
                 parentWindow.colorFrgAllDevicesLbl[loopNr] = MainWindow.colorFrgError;
             }
