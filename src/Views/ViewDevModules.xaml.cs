@@ -271,7 +271,7 @@ namespace LoopCalc.Views
                         // The sum covers loops 0 to 7 of the system. For the loop being edited,
                         // only the other MIMIC type is counted, because the edited field's old
                         // value is being replaced.
-                        for (int iLoop = 0; iLoop < 8; iLoop++)
+                        for (int iLoop = 0; iLoop < (int)ModelHardware.Loops.Number; iLoop++)
                         {
                             if (iLoop == MainWindow.AllDevices.LoopChoosen)
                             {

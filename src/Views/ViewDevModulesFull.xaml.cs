@@ -270,7 +270,7 @@ namespace LoopCalc.Views {
                     if (arrIndx == 20 || arrIndx == 21)
                     {
                         int temp = 0;
-                        for (int i = 0; i < 8; i++)
+                        for (int i = 0; i < (int)ModelHardware.Loops.Number; i++)
                         {
                             if (i == loopNr)
                             {

@@ -143,12 +143,12 @@ namespace LoopCalc.Views
                 // calculation so the counters and totals follow.
                 if ((sender as TextBox).Text.Length == 0)
                 {
-                    (sender as TextBox).Text = 27.ToString();
+                    (sender as TextBox).Text = ((int)ModelSounder.ToneTypes.Pulses).ToString();
                     calcSounders(sender);
                 }
 
                 // Tone type 27 is shown in bold, any other value in light weight.
-                if ((sender as TextBox).Text == 27.ToString())
+                if ((sender as TextBox).Text == ((int)ModelSounder.ToneTypes.Pulses).ToString())
                 {
                     MainWindow.ObjViewModelLoopCalc.backgroundColorTT[MainWindow.AllDevices.LoopChoosen] = MainWindow.colorBkgDefaultTT;
                     MainWindow.ObjViewModelLoopCalc.fontWeightTT[MainWindow.AllDevices.LoopChoosen] = MainWindow.fontWeightThick;
@@ -236,7 +236,7 @@ namespace LoopCalc.Views
                     {
                         (sender as TextBox).Text = "";
 
-                        if ((sender as TextBox).Text == 27.ToString())
+                        if ((sender as TextBox).Text == ((int)ModelSounder.ToneTypes.Pulses).ToString())
                         {
                             MainWindow.ObjViewModelLoopCalc.backgroundColorTT[MainWindow.AllDevices.LoopChoosen] = MainWindow.colorBkgDefaultTT;
                             MainWindow.ObjViewModelLoopCalc.fontWeightTT[MainWindow.AllDevices.LoopChoosen] = MainWindow.fontWeightThick;
@@ -354,7 +354,7 @@ namespace LoopCalc.Views
                 // counted twice.
                 if (MainWindow.AllDevices.ArraySounders[arrIndx, 7] == "1")
                 {
-                    if (MainWindow.AllDevices.ToneType[MainWindow.AllDevices.LoopChoosen] == 27)
+                    if (MainWindow.AllDevices.ToneType[MainWindow.AllDevices.LoopChoosen] == (int)ModelSounder.ToneTypes.Pulses)
                     {
                         MainWindow.AllDevices.CounterSounders[MainWindow.AllDevices.LoopChoosen, arrIndx + 1] = 0;
                         MainWindow.AllDevices.CounterSounders[MainWindow.AllDevices.LoopChoosen, arrIndx] = (int)dCnt;
@@ -389,7 +389,7 @@ namespace LoopCalc.Views
                     {
                         // Tone type 27 needs counts in the even slot, so a count found in the odd
                         // slot is moved down.
-                        if (MainWindow.AllDevices.ToneType[MainWindow.AllDevices.LoopChoosen] == 27
+                        if (MainWindow.AllDevices.ToneType[MainWindow.AllDevices.LoopChoosen] == (int)ModelSounder.ToneTypes.Pulses
                             && MainWindow.AllDevices.CounterSounders[MainWindow.AllDevices.LoopChoosen, j + 1] > 0)
                         {
                             iTempCounter = MainWindow.AllDevices.CounterSounders[MainWindow.AllDevices.LoopChoosen, j + 1];
@@ -399,7 +399,7 @@ namespace LoopCalc.Views
                             parentWindow.DisplaySounderCounter = MainWindow.ObjViewModelLoopCalc.displaySounderCounter;
                         }
 
-                        else if (MainWindow.AllDevices.ToneType[MainWindow.AllDevices.LoopChoosen] != 27
+                        else if (MainWindow.AllDevices.ToneType[MainWindow.AllDevices.LoopChoosen] != (int)ModelSounder.ToneTypes.Pulses
                             && MainWindow.AllDevices.CounterSounders[MainWindow.AllDevices.LoopChoosen, j] > 0)
                         {
                             iTempCounter = MainWindow.AllDevices.CounterSounders[MainWindow.AllDevices.LoopChoosen, j];
@@ -480,7 +480,7 @@ namespace LoopCalc.Views
 
             else if (inpIndx == 6)
             {
-                if ((sender as TextBox).Text == 27.ToString())
+                if ((sender as TextBox).Text == ((int)ModelSounder.ToneTypes.Pulses).ToString())
                 {
                     MainWindow.ObjViewModelLoopCalc.backgroundColorTT[MainWindow.AllDevices.LoopChoosen] = MainWindow.colorBkgDefaultTT;
                     MainWindow.ObjViewModelLoopCalc.fontWeightTT[MainWindow.AllDevices.LoopChoosen] = MainWindow.fontWeightThick;

@@ -122,10 +122,10 @@ namespace LoopCalc.Views
                 // default.
                 if((sender as TextBox).Text.Length == 0)
                 {
-                    (sender as TextBox).Text = 27.ToString();
+                    (sender as TextBox).Text = ((int)ModelSounder.ToneTypes.Pulses).ToString();
                 }
 
-                if((sender as TextBox).Text == 27.ToString())
+                if((sender as TextBox).Text == ((int)ModelSounder.ToneTypes.Pulses).ToString())
                 {
                     MainWindow.ObjViewModelLoopCalc.backgroundColorTT[loopNr] = MainWindow.colorBkgDefaultTT;
                     MainWindow.ObjViewModelLoopCalc.fontWeightTT[loopNr] = MainWindow.fontWeightThick;
@@ -217,7 +217,7 @@ namespace LoopCalc.Views
                     {
                         (sender as TextBox).Text = parentWindow.TabsTextPrev[3];
 
-                        if((sender as TextBox).Text == 27.ToString())
+                        if((sender as TextBox).Text == ((int)ModelSounder.ToneTypes.Pulses).ToString())
                         {
                             MainWindow.ObjViewModelLoopCalc.backgroundColorTT[loopNr] = MainWindow.colorBkgDefaultTT;
                             MainWindow.ObjViewModelLoopCalc.fontWeightTT[loopNr] = MainWindow.fontWeightThick;
@@ -355,7 +355,7 @@ namespace LoopCalc.Views
                     // Tone type 27 stores the count in the even slot and any other tone type
                     // stores it in the odd slot; the other slot is zeroed so the sum never holds
                     // both.
-                    if(MainWindow.AllDevices.ToneType[loopNr] == 27)
+                    if(MainWindow.AllDevices.ToneType[loopNr] == (int)ModelSounder.ToneTypes.Pulses)
                     {
                         MainWindow.AllDevices.CounterSounders[loopNr, arrIndx + 1] = 0;
                         MainWindow.AllDevices.CounterSounders[loopNr, arrIndx] = (int)value;
@@ -384,7 +384,7 @@ namespace LoopCalc.Views
                 {
                     if(MainWindow.AllDevices.ArraySounders[i, 7] == "1")
                     {
-                        if(MainWindow.AllDevices.ToneType[loopNr] == 27 && MainWindow.AllDevices.CounterSounders[loopNr, i + 1] > 0)
+                        if(MainWindow.AllDevices.ToneType[loopNr] == (int)ModelSounder.ToneTypes.Pulses && MainWindow.AllDevices.CounterSounders[loopNr, i + 1] > 0)
                         {
                             currVal = MainWindow.AllDevices.CounterSounders[loopNr, i + 1];
                             MainWindow.AllDevices.CounterSounders[loopNr, i + 1] = 0;
@@ -393,7 +393,7 @@ namespace LoopCalc.Views
                             MainWindow.ObjViewModelLoopCalc.displaySounderCounter[loopNr][MainWindow.SounderDisplayIndx(i)] = currVal.ToString();
                             parentWindow.DisplaySounderCounter = MainWindow.ObjViewModelLoopCalc.displaySounderCounter;
                         }
-                        else if(MainWindow.AllDevices.ToneType[loopNr] != 27 && MainWindow.AllDevices.CounterSounders[loopNr, i] > 0)
+                        else if(MainWindow.AllDevices.ToneType[loopNr] != (int)ModelSounder.ToneTypes.Pulses && MainWindow.AllDevices.CounterSounders[loopNr, i] > 0)
                         {
                             currVal = MainWindow.AllDevices.CounterSounders[loopNr, i];
                             MainWindow.AllDevices.CounterSounders[loopNr, i + 1] = currVal;
@@ -463,7 +463,7 @@ namespace LoopCalc.Views
             }
             else if(inpIndx == 6)
             {
-                if((sender as TextBox).Text == 27.ToString())
+                if((sender as TextBox).Text == ((int)ModelSounder.ToneTypes.Pulses).ToString())
                 {
                     MainWindow.ObjViewModelLoopCalc.backgroundColorTT[loopNr] = MainWindow.colorBkgDefaultTT;
                     MainWindow.ObjViewModelLoopCalc.fontWeightTT[loopNr] = MainWindow.fontWeightThick;
