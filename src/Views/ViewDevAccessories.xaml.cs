@@ -137,7 +137,7 @@ namespace LoopCalc.Views
 
             previewPassed = false;
             int iInpIndx = int.Parse(sInpIndx);
-            double cr = double.Parse(sTbx.Replace(MainWindow.OTHER_DECIMAL_SEPARATOR_STR, MainWindow.OS_DECIMAL_SEPARATOR_STR));
+            double value = double.Parse(sTbx.Replace(MainWindow.OTHER_DECIMAL_SEPARATOR_STR, MainWindow.OS_DECIMAL_SEPARATOR_STR));
 
             // Calculate loop devices counter
             MainWindow.AllDevices.CountAccessories[MainWindow.AllDevices.LoopChoosen] =
@@ -154,7 +154,7 @@ namespace LoopCalc.Views
                 // field's old count was removed, so only the new entry pushes the loop over; e.g.
                 // with 240 other devices and an entry of 30, the field is cut back. Index 1 is
                 // exempt, as it is left out of the accessory and loop totals below.
-                if (((int)cr + MainWindow.AllDevices.CountDetectors[MainWindow.AllDevices.LoopChoosen] +
+                if (((int)value + MainWindow.AllDevices.CountDetectors[MainWindow.AllDevices.LoopChoosen] +
                         MainWindow.AllDevices.CountModules[MainWindow.AllDevices.LoopChoosen] +
                             MainWindow.AllDevices.CountAccessories[MainWindow.AllDevices.LoopChoosen] +
                             MainWindow.AllDevices.CountSounders[MainWindow.AllDevices.LoopChoosen]) > ModelHardware.DevNumb && arrIndx != 1)
@@ -162,18 +162,18 @@ namespace LoopCalc.Views
                     (sender as TextBox).Text = (ModelHardware.DevNumb -
                         (MainWindow.AllDevices.CountAllDevices[MainWindow.AllDevices.LoopChoosen] -
                             MainWindow.AllDevices.CounterAccessories[MainWindow.AllDevices.LoopChoosen, arrIndx])).ToString();
-                    cr = double.Parse((sender as TextBox).Text.Replace(MainWindow.OTHER_DECIMAL_SEPARATOR_STR, MainWindow.OS_DECIMAL_SEPARATOR_STR));
+                    value = double.Parse((sender as TextBox).Text.Replace(MainWindow.OTHER_DECIMAL_SEPARATOR_STR, MainWindow.OS_DECIMAL_SEPARATOR_STR));
                 }
                 else
                 {
-                    (sender as TextBox).Text = cr.ToString();
+                    (sender as TextBox).Text = value.ToString();
                 }
             }
 
             if (iInpIndx == 2)
             {
-                MainWindow.AllDevices.CounterAccessories[MainWindow.AllDevices.LoopChoosen, arrIndx] = (int)cr;
-                MainWindow.ObjViewModelLoopCalc.displayAccessoryCounter[MainWindow.AllDevices.LoopChoosen][arrIndx] = cr.ToString();
+                MainWindow.AllDevices.CounterAccessories[MainWindow.AllDevices.LoopChoosen, arrIndx] = (int)value;
+                MainWindow.ObjViewModelLoopCalc.displayAccessoryCounter[MainWindow.AllDevices.LoopChoosen][arrIndx] = value.ToString();
                 parentWindow.DisplayAccessoryCounter = MainWindow.ObjViewModelLoopCalc.displayAccessoryCounter;
 
                 // Update loop devices counter

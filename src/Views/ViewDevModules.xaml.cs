@@ -335,7 +335,7 @@ namespace LoopCalc.Views
                 parentWindow.ExplicitDPWEATooltipVisibility = MainWindow.ObjViewModelLoopCalc._explicitDPWEATooltipVisibility;
                 MainWindow.ObjViewModelLoopCalc._explicitDPWEATooltipVisibility = false;
 
-                int deviceLimit = 0;
+                int deviceCount = 0;
 
                 // Když je konkrétní hodnota mimo rozsah - ošetření (Modules, Accessories)
                 if (inpIndx == 1 || inpIndx == 2)
@@ -355,23 +355,23 @@ namespace LoopCalc.Views
 
                     // The new value is added to loop totals from which this item's old value was
                     // already subtracted, so the sum is what the loop would hold after the edit.
-                    deviceLimit = (int)countValue + MainWindow.AllDevices.CountDetectors[MainWindow.AllDevices.LoopChoosen] + MainWindow.AllDevices.CountModules[MainWindow.AllDevices.LoopChoosen]
+                    deviceCount = (int)countValue + MainWindow.AllDevices.CountDetectors[MainWindow.AllDevices.LoopChoosen] + MainWindow.AllDevices.CountModules[MainWindow.AllDevices.LoopChoosen]
                         + MainWindow.AllDevices.CountAccessories[MainWindow.AllDevices.LoopChoosen] + MainWindow.AllDevices.CountSounders[MainWindow.AllDevices.LoopChoosen];
 
                     // WEA module devices live in the WEA module counter, so they count toward the
                     // loop limit of 250 as well.
                     if (arrIndx == 18 || arrIndx == 19)
-                        deviceLimit += MainWindow.AllDevices.CounterDevPerWEA[MainWindow.AllDevices.LoopChoosen, arrIndx - 18];
+                        deviceCount += MainWindow.AllDevices.CounterDevPerWEA[MainWindow.AllDevices.LoopChoosen, arrIndx - 18];
                 }
                 else if (inpIndx == 9)      // DWEA (Device Per WEA)
                 {
                     // For a device-per-WEA field the WEA units themselves are counted as well.
-                    deviceLimit = (int)countValue + MainWindow.AllDevices.CounterWEA[MainWindow.AllDevices.LoopChoosen, arrIndx] + MainWindow.AllDevices.CountDetectors[MainWindow.AllDevices.LoopChoosen]
+                    deviceCount = (int)countValue + MainWindow.AllDevices.CounterWEA[MainWindow.AllDevices.LoopChoosen, arrIndx] + MainWindow.AllDevices.CountDetectors[MainWindow.AllDevices.LoopChoosen]
                         + MainWindow.AllDevices.CountModules[MainWindow.AllDevices.LoopChoosen] + MainWindow.AllDevices.CountAccessories[MainWindow.AllDevices.LoopChoosen]
                         + MainWindow.AllDevices.CountSounders[MainWindow.AllDevices.LoopChoosen];
                 }
 
-                if (deviceLimit > ModelHardware.DevNumb)                // Když je překročena celková suma
+                if (deviceCount > ModelHardware.DevNumb)                // Když je překročena celková suma
                 {
                     // Accessory index 1 is left out of the loop accessory total, so it is never
                     // cut back to the loop capacity.

@@ -269,42 +269,42 @@ namespace LoopCalc.Views {
                     // type 0 with 10 typed gives 20 - 12 = 8.
                     if (arrIndx == 20 || arrIndx == 21)
                     {
-                        int temp = 0;
+                        int countOMModules = 0;
                         for (int i = 0; i < (int)ModelHardware.Loops.Number; i++)
                         {
                             if (i == loopNr)
                             {
                                 if (arrIndx == 20)
                                 {
-                                    temp = temp + MainWindow.AllDevices.CounterModules[i, 21];
+                                    countOMModules = countOMModules + MainWindow.AllDevices.CounterModules[i, 21];
                                 }
                                 else if (arrIndx == 21)
                                 {
-                                    temp = temp + MainWindow.AllDevices.CounterModules[i, 20];
+                                    countOMModules = countOMModules + MainWindow.AllDevices.CounterModules[i, 20];
                                 }
                             }
                             else
                             {
-                                temp = temp + MainWindow.AllDevices.CounterModules[i, 20] + MainWindow.AllDevices.CounterModules[i, 21];
+                                countOMModules = countOMModules + MainWindow.AllDevices.CounterModules[i, 20] + MainWindow.AllDevices.CounterModules[i, 21];
                             }
                         }
                         // Panel types 0 and 1 allow 20 across cells 20 and 21 combined, and type 2
                         // allows 5. Any other type is not capped here.
-                        if (MainWindow.AllDevices.PanelType == 0 && temp + (int)value > 20)
+                        if (MainWindow.AllDevices.PanelType == 0 && countOMModules + (int)value > 20)
                         {
-                            value = 20 - temp;
+                            value = 20 - countOMModules;
                             sValue = value.ToString();
                             MainWindow.ObjViewModelLoopCalc._explicitMimicTooltipVisibility = true;
                         }
-                        else if (MainWindow.AllDevices.PanelType == 1 && temp + (int)value > 20)
+                        else if (MainWindow.AllDevices.PanelType == 1 && countOMModules + (int)value > 20)
                         {
-                            value = 20 - temp;
+                            value = 20 - countOMModules;
                             sValue = value.ToString();
                             MainWindow.ObjViewModelLoopCalc._explicitMimicTooltipVisibility = true;
                         }
-                        else if (MainWindow.AllDevices.PanelType == 2 && temp + (int)value > 5)
+                        else if (MainWindow.AllDevices.PanelType == 2 && countOMModules + (int)value > 5)
                         {
-                            value = 5 - temp;
+                            value = 5 - countOMModules;
                             sValue = value.ToString();
                             MainWindow.ObjViewModelLoopCalc._explicitMimicTooltipVisibility = true;
                         }
