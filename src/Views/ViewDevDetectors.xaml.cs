@@ -145,7 +145,7 @@ namespace LoopCalc.Views
             {
                 // Cap check: the typed value plus the other detectors and all modules, accessories
                 // and sounders on this loop must not exceed 250. FRIFRL is exempt because it is
-                // also left out of the detector count at line 179. Example: with 240 other
+                // also left out of the detector count below. Example: with 240 other
                 // devices, typing 15 gives 255, so the box is rewritten to 250 - 240 = 10.
                 if (((int)value + MainWindow.AllDevices.CountDetectors[MainWindow.AllDevices.LoopChoosen] + MainWindow.AllDevices.CountModules[MainWindow.AllDevices.LoopChoosen] + MainWindow.AllDevices.CountAccessories[MainWindow.AllDevices.LoopChoosen] + MainWindow.AllDevices.CountSounders[MainWindow.AllDevices.LoopChoosen]) > ModelHardware.DevNumb && arrIndx != (int)DEV_DET.FRIFRL)
                 {
